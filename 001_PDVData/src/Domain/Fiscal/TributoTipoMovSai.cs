@@ -1,0 +1,9 @@
+namespace PDV.Data.Domain.Fiscal
+{
+    /// <summary>
+    /// Empty subclass exposing the shared type in the data layer namespace.
+    /// </summary>
+    public class TributoTipoMovSai : PDV.Domain.Fiscal.TributoTipoMovSai
+    {
+    }
+}

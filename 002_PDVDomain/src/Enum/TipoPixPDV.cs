@@ -1,0 +1,11 @@
+namespace PDV.Domain.Enum
+{
+    /// <summary>
+    /// Internal or gateway instant payment.
+    /// </summary>
+    public enum TipoPixPDV
+    {
+        Interno = 1,
+        Gateway = 2
+    }
+}
