@@ -15,6 +15,7 @@ using PDV.Domain.Financeiro;
 using PDV.Domain.Request;
 using PDV.Domain.Result;
 using PDV.Domain.Vendas;
+using SangriaSuprimento = PDV.Domain.Financeiro.SangriaSuprimento;
 
 namespace PDV.Data.Controllers
 {
@@ -118,9 +119,9 @@ namespace PDV.Data.Controllers
                     TerminalId = AppInfo.Terminal.Id,
                     TerminalDescricao = AppInfo.Terminal.Descricao,
                 };
-                // Only the Novo register type is supported; any other type throws inside the
+                // Only the CaixaPorOperador register type is supported; any other type throws inside the
                 // transaction, which is then disposed without commit.
-                if (AppInfo.ConfiguracaoGestor.TipoCaixa == TipoCaixaPDV.Novo)
+                if (AppInfo.ConfiguracaoGestor.TipoCaixa == TipoCaixaPDV.CaixaPorOperador)
                 {
                     mov.DataAbertura = DateTime.Today;
                     // The opening time is stored as a short time string in the current culture,
@@ -149,7 +150,7 @@ namespace PDV.Data.Controllers
             if (movimento == null)
                 throw new Exception("Movimento não informado.");
 
-            if (movimento.Situacao == SituacaoMovimentoPDV.Finalizado)
+            if (movimento.Situacao == SituacaoMovimentoPDV.Fechado)
                 throw new Exception("Movimento já finalizado.");
 
             if (listaTitulos == null)
@@ -166,7 +167,7 @@ namespace PDV.Data.Controllers
             movimento.HoraFechamento = DateTime.Now.ToShortTimeString();
             // The close time is taken from now, not from when totals were last calculated, so call
             // TotalizarMovimento first if the totals must be current.
-            movimento.Situacao = SituacaoMovimentoPDV.Finalizado;
+            movimento.Situacao = SituacaoMovimentoPDV.Fechado;
             _movimentoRepository.Update(movimento);
         }
 
@@ -179,7 +180,7 @@ namespace PDV.Data.Controllers
             if (request.ContaCorrenteId == null)
                 throw new Exception("Conta corrente não informada.");
 
-            if (AppInfo.ConfiguracaoGestor.TipoCaixa == TipoCaixaPDV.Novo)
+            if (AppInfo.ConfiguracaoGestor.TipoCaixa == TipoCaixaPDV.CaixaPorOperador)
             {
                 var movimento = _movimentoRepository.GetMovimentoAberto(request);
 
@@ -259,7 +260,7 @@ namespace PDV.Data.Controllers
                 // the configured opening payment type. Example: opening 100 plus top-ups 50 and 30
                 // gives an entry of 180 on that row.
                 var movimentoTituloAbertura = listaMovimentoTitulos.FirstOrDefault(x => x.TituloCodigoInterno == AppInfo.ConfiguracaoGestor.TituloAberturaCaixaPadraoId &&
-                                                                                        x.TituloTipoRecebimento == TipoRecebimentoPDV.Dinheiro &&
+                                                                                        x.TituloTipoRecebimento == TipoRecebimentoPDV.AVista &&
                                                                                         x.TituloTipoTitulo == TipoTituloPDV.Dinheiro);
 
                 if (movimentoTituloAbertura == null)
@@ -279,7 +280,7 @@ namespace PDV.Data.Controllers
                 var listaVendas = _vendaRepository.GetAll(new GetAllVendaRequest
                 {
                     MovimentoId = movimento.Id,
-                    SituacaoVenda = SituacaoVendaPDV.Finalizada
+                    SituacaoVenda = SituacaoVendaPDV.Faturado
                 });
 
                 foreach (var venda in listaVendas)

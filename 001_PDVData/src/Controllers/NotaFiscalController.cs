@@ -361,7 +361,7 @@ namespace PDV.Data.Controllers
             // Autorizado
             if (cStatConsulta == 100)
             {
-                result.SituacaoNFe = SituacaoNFePDV.Finalizada;
+                result.SituacaoNFe = SituacaoNFePDV.Autorizado;
                 nfeProc = ExtNfeProc.ObterXmlString(new NFe.Classes.nfeProc()
                 {
                     NFe = nfe,

@@ -9,17 +9,14 @@ using Flurl;
 using Flurl.Http;
 using Newtonsoft.Json;
 using PDV.Domain.Core;
-using PDV.Domain.Entities;
 using PDV.Domain.Financeiro;
 using PDV.Domain.Request;
 using PDV.Data.Repository;
 using static System.Net.WebRequestMethods;
-using PDV.Data.Models;
 using PDV.Data.Utils;
 using PDV.Data.Extensions;
 using PDV.Data.Request;
 using PDV.Domain.Vendas;
-using PDV.Domain.Entities.Vendas;
 using PDV.Domain.Enum;
 using PDV.Data.Services;
 using PDV.Data.Rest;
@@ -81,7 +78,7 @@ namespace PDV.Data.Controllers
             }
             catch (Exception e)
             {
-                registro.SincronizacaoSituacao = SituacaoSincronizacaoPDV.ErroSincronizacao;
+                registro.SincronizacaoSituacao = SituacaoSincronizacaoPDV.Erro;
                 registro.SincronizacaoErro = e.Message;
                 return registro;
             }
@@ -123,7 +120,7 @@ namespace PDV.Data.Controllers
         /// <param name="itens"></param>
         public Venda SincronizarVendaCompleta(Venda venda, List<VendaPag> pagamentos, List<VendaItem> itens)
         {
-            venda.SincronizacaoSituacao = SituacaoSincronizacaoPDV.Pendente;
+            venda.SincronizacaoSituacao = SituacaoSincronizacaoPDV.NaoSincronizado;
             try{
                 // A sale with no items or no payments is not sent. It is recorded as a sync error
                 // and will be retried on every run until that changes.
@@ -150,7 +147,7 @@ namespace PDV.Data.Controllers
             }
             catch (Exception ex)
             {
-                venda.SincronizacaoSituacao = SituacaoSincronizacaoPDV.ErroSincronizacao;
+                venda.SincronizacaoSituacao = SituacaoSincronizacaoPDV.Erro;
                 venda.SincronizacaoErro = ex.Message;
                 return venda;
             }
@@ -189,8 +186,8 @@ namespace PDV.Data.Controllers
             // Only finalized sales qualify, and pending and failed ones alike are returned.
             return _vendaRepository.GetAll(new GetAllVendaRequest
             {
-                SituacaoVenda = SituacaoVendaPDV.Finalizado,
-                SituacaoSincronizacao = new List<SituacaoSincronizacaoPDV>() { SituacaoSincronizacaoPDV.Pendente, SituacaoSincronizacaoPDV.ErroSincronizacao }
+                SituacaoVenda = SituacaoVendaPDV.Faturado,
+                SituacaoSincronizacao = new List<SituacaoSincronizacaoPDV>() { SituacaoSincronizacaoPDV.NaoSincronizado, SituacaoSincronizacaoPDV.Erro }
             });
         }
 
@@ -198,8 +195,8 @@ namespace PDV.Data.Controllers
         {
             var vendas = _vendaRepository.GetAll(new GetAllVendaRequest
             {
-                SituacaoVenda = SituacaoVendaPDV.Finalizado,
-                SituacaoSincronizacao = new List<SituacaoSincronizacaoPDV>() { SituacaoSincronizacaoPDV.Pendente, SituacaoSincronizacaoPDV.ErroSincronizacao },
+                SituacaoVenda = SituacaoVendaPDV.Faturado,
+                SituacaoSincronizacao = new List<SituacaoSincronizacaoPDV>() { SituacaoSincronizacaoPDV.NaoSincronizado, SituacaoSincronizacaoPDV.Erro },
                 MovimentoId = movimentoId
             });
 
@@ -228,7 +225,7 @@ namespace PDV.Data.Controllers
             return _movimentoRepository.GetListaMovimento(new GetAllMovimentoRequest
             {
                 Situacao = Data.Enums.SituacaoMovimento.Fechado,
-                SituacaoSincronizacao = new List<SituacaoSincronizacaoPDV>() { SituacaoSincronizacaoPDV.Pendente, SituacaoSincronizacaoPDV.ErroSincronizacao }
+                SituacaoSincronizacao = new List<SituacaoSincronizacaoPDV>() { SituacaoSincronizacaoPDV.NaoSincronizado, SituacaoSincronizacaoPDV.Erro }
             });
         }
 
@@ -313,13 +310,13 @@ namespace PDV.Data.Controllers
         public List<Suprimento> BuscarSuprimentosPendentes()
         {
             return _repositorySangriaSuprimento.GetAllSuprimentoSangriaSincronizacao<Suprimento>(TipoTransferenciaPDV.Suprimento,
-                new List<SituacaoSincronizacaoPDV>() { SituacaoSincronizacaoPDV.Pendente, SituacaoSincronizacaoPDV.ErroSincronizacao });
+                new List<SituacaoSincronizacaoPDV>() { SituacaoSincronizacaoPDV.NaoSincronizado, SituacaoSincronizacaoPDV.Erro });
         }
 
         public List<Sangria> BuscarSangriasPendentes()
         {
             return _repositorySangriaSuprimento.GetAllSuprimentoSangriaSincronizacao<Sangria>(TipoTransferenciaPDV.Sangria,
-                new List<SituacaoSincronizacaoPDV>() { SituacaoSincronizacaoPDV.Pendente, SituacaoSincronizacaoPDV.ErroSincronizacao });
+                new List<SituacaoSincronizacaoPDV>() { SituacaoSincronizacaoPDV.NaoSincronizado, SituacaoSincronizacaoPDV.Erro });
         }
 
         public void SincronizarSangria(SangriaSuprimento item)
@@ -427,7 +424,7 @@ namespace PDV.Data.Controllers
             }
             catch (Exception ex)
             {
-                movVal.SincronizacaoSituacaoAbertura = SituacaoSincronizacaoPDV.ErroSincronizacao;
+                movVal.SincronizacaoSituacaoAbertura = SituacaoSincronizacaoPDV.Erro;
                 movVal.SincronizacaoErroAbertura = ex.Message;
                 // Rethrows after marking the object, so callers see the failure and can still read
                 // SincronizacaoErroAbertura from the instance they passed in.
@@ -489,7 +486,7 @@ namespace PDV.Data.Controllers
             }
             catch (Exception ex)
             {
-                movVal.SincronizacaoSituacaoFechamento = SituacaoSincronizacaoPDV.ErroSincronizacao;
+                movVal.SincronizacaoSituacaoFechamento = SituacaoSincronizacaoPDV.Erro;
                 movVal.SincronizacaoErroFechamento = ex.Message;
                 // The error is saved before deciding whether to rethrow, so the stored status
                 // matches the outcome either way.

@@ -8,6 +8,8 @@ using PDV.Data.Repository;
 using PDV.Data.Utils;
 using PDV.Domain.Fiscal;
 using PDV.Domain.Vendas;
+using RegraFiscal = PDV.Data.Domain.Fiscal.RegraFiscal;
+using TributoTipoMovSai = PDV.Data.Domain.Fiscal.TributoTipoMovSai;
 
 namespace PDV.Data.Controllers
 {
@@ -176,7 +178,7 @@ namespace PDV.Data.Controllers
                 }
 
                 venda.ValorProdutos = listaItens.Sum(x => x.ValorBruto);
-                venda.Situacao = PDV.Domain.Enum.SituacaoVendaPDV.Fechado;
+                venda.Situacao = PDV.Domain.Enum.SituacaoVendaPDV.Faturado;
                 venda.DataFaturamento = DateTime.Today;
                 venda.HoraFaturamento = DateTime.Now.ToShortTimeString();
 
@@ -471,7 +473,7 @@ namespace PDV.Data.Controllers
 
             if (gerarIcmsSt)
             {
-                if (item.NotaFiscalModalidadeBCST == PDV.Domain.Enum.ModalidadeBCSTPDV.ValorMargemOperacao)
+                if (item.NotaFiscalModalidadeBCST == PDV.Domain.Enum.ModalidadeBCSTPDV.MargemValorAgregado)
                 {
                     item.NotaFiscalAliquotaICMSST = tributo.AliquotaICMSInternaUFDestino;
                     if (item.NotaFiscalAliquotaICMSST <= 0)

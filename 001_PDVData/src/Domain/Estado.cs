@@ -1,4 +1,3 @@
-using PDV.Domain.Enuns;
 using PDV.Domain.Sistema;
 
 namespace PDV.Data.Domain

@@ -11,7 +11,7 @@ namespace PDV.Data.Domain
     {
         public bool AVista
         {
-            get => TipoRecebimento == TipoRecebimentoPDV.Normal;
+            get => TipoRecebimento == TipoRecebimentoPDV.AVista;
         }
 
         public int Sequencia { get; set; }

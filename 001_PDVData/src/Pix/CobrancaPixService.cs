@@ -66,8 +66,8 @@ namespace PDV.Data.Pix
 
             // Only titles of the instant-payment type with the gateway PIX kind can raise a bank
             // charge; other PIX titles are rejected before any network call.
-            if (titulo.TipoTitulo != TipoTituloPDV.PixPagamentoInstantaneo ||
-                titulo.TipoPix != TipoPixPDV.GATEWAY)
+            if (titulo.TipoTitulo != TipoTituloPDV.PagamentoInstantaneoPIX ||
+                titulo.TipoPix != TipoPixPDV.Gateway)
             {
                 throw new InvalidOperationException(
                     "O título informado não está configurado como PIX Gateway. " +
@@ -219,8 +219,8 @@ namespace PDV.Data.Pix
             {
                 // Marked Expirada from the local clock alone, even if the bank might have received
                 // payment just before expiry.
-                _transacaoRepo.MarcarTerminal(transacao.Id, StatusCobrancaPixPDV.Expirada);
-                transacao.Status = StatusCobrancaPixPDV.Expirada;
+                _transacaoRepo.MarcarTerminal(transacao.Id, StatusCobrancaPixPDV.Expirado);
+                transacao.Status = StatusCobrancaPixPDV.Expirado;
                 return MapStatus(transacao);
             }
 
@@ -274,8 +274,8 @@ namespace PDV.Data.Pix
             {
                 // Every status starting with REMOVIDA becomes Cancelada, whichever party removed
                 // the charge.
-                _transacaoRepo.MarcarTerminal(transacao.Id, StatusCobrancaPixPDV.Cancelada, gatewayRaw: consulta.RawResponseJson);
-                transacao.Status = StatusCobrancaPixPDV.Cancelada;
+                _transacaoRepo.MarcarTerminal(transacao.Id, StatusCobrancaPixPDV.Cancelado, gatewayRaw: consulta.RawResponseJson);
+                transacao.Status = StatusCobrancaPixPDV.Cancelado;
                 return MapStatus(transacao);
             }
 
@@ -357,7 +357,7 @@ namespace PDV.Data.Pix
                 // falha do PSP não bloqueia o cancelamento local
             }
 
-            _transacaoRepo.MarcarTerminal(transacao.Id, StatusCobrancaPixPDV.Cancelada, motivo);
+            _transacaoRepo.MarcarTerminal(transacao.Id, StatusCobrancaPixPDV.Cancelado, motivo);
         }
 
         /// <summary>

@@ -50,7 +50,8 @@ namespace PDV.Data.Repository
                titulo_padrao_id as TituloPadraoId,
                titulo_abertura_caixa_padrao_id as TituloAberturaCaixaPadraoId,
                version_pdv_minimum as MinimumVersionPDV,
-               confirmar_promocao as ConfirmarPromocaoPDV
+               confirmar_promocao as ConfirmarPromocaoPDV,
+               tipo_caixa as TipoCaixa
             FROM configuracao";
 
         private const String SQL_WHERE = @"

@@ -4,7 +4,6 @@ using PDV.Domain.Sistema;
 using System;
 using PDV.Domain.Financeiro;
 using PDV.Domain.Request;
-using PDV.Data.Helpers;
 using Serilog;
 
 namespace PDV.Data.Services

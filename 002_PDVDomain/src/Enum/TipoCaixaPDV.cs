@@ -1,8 +1,9 @@
 namespace PDV.Domain.Enum;
 /// <summary>
-/// Lote is the only member and equals 0, so every default value is Lote.
+/// Lote equals 0, so every default value is Lote. CaixaPorOperador keeps one session per operator.
 /// </summary>
 public enum TipoCaixaPDV
 {
-    Lote = 0
+    Lote = 0,
+    CaixaPorOperador = 1
 }

@@ -5,6 +5,7 @@ namespace PDV.Domain.Enum;
 /// </summary>
 public enum TipoTituloPDV
 {
+    Nenhum = 0,
     Dinheiro = 1,
     Cheque = 2,
     CartaoCredito = 3,

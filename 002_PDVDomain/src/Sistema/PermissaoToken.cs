@@ -26,6 +26,7 @@ namespace PDV.Domain.Sistema
         public string Hora { get; set; }
         public string UsuarioSolicitanteId { get; set; }
         public string UsuarioAutorizacaoId { get; set; }
+        public int SincronizacaoTentativas { get; set; }
 
         /// <summary>
         /// NotMapped keeps this flag out of the database, so it is lost on reload.

@@ -1,4 +1,3 @@
-using PDV.Domain.Dto;
 
 namespace PDV.Data.Domain.Dto
 {

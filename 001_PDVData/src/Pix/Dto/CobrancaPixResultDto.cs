@@ -30,6 +30,6 @@ namespace PDV.Data.Pix.Dto
         public int ExpiracaoSegundos { get; set; }
 
         /// <summary>Status da cobrança</summary>
-        public StatusCobrancaPixPDV Status { get; set; } = StatusCobrancaPixPDV.Ativa;
+        public StatusCobrancaPixPDV Status { get; set; } = StatusCobrancaPixPDV.Pendente;
     }
 }

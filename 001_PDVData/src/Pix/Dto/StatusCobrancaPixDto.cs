@@ -12,7 +12,7 @@ namespace PDV.Data.Pix.Dto
         public string Id { get; set; }
 
         /// <summary>Status da cobrança</summary>
-        public StatusCobrancaPixPDV Status { get; set; } = StatusCobrancaPixPDV.Ativa;
+        public StatusCobrancaPixPDV Status { get; set; } = StatusCobrancaPixPDV.Pendente;
 
         /// <summary>Data/hora do pagamento (null se ainda não pago)</summary>
         public DateTime? DataPagamento { get; set; }

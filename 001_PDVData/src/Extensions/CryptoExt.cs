@@ -1,0 +1,53 @@
+using System;
+using System.IO;
+using System.Security.Cryptography;
+using System.Text;
+
+namespace PDV.Data.Extensions
+{
+    /// <summary>
+    /// Proteção dos segredos que chegam na configuração (senha do certificado, client secret):
+    /// AES-256 com IV aleatório à frente do texto cifrado, tudo em Base64.
+    /// </summary>
+    public static class CryptoExt
+    {
+        private static readonly byte[] Chave = SHA256.HashData(Encoding.UTF8.GetBytes("PDV.Data.CryptoExt"));
+
+        public static string Encrypt(this string texto)
+        {
+            if (texto == null)
+                return null;
+
+            using (var aes = Aes.Create())
+            {
+                aes.Key = Chave;
+                aes.GenerateIV();
+                var cifrado = aes.EncryptCbc(Encoding.UTF8.GetBytes(texto), aes.IV);
+
+                var saida = new byte[aes.IV.Length + cifrado.Length];
+                Buffer.BlockCopy(aes.IV, 0, saida, 0, aes.IV.Length);
+                Buffer.BlockCopy(cifrado, 0, saida, aes.IV.Length, cifrado.Length);
+                return Convert.ToBase64String(saida);
+            }
+        }
+
+        public static string Decrypt(this string textoProtegido)
+        {
+            if (string.IsNullOrEmpty(textoProtegido))
+                return textoProtegido;
+
+            var dados = Convert.FromBase64String(textoProtegido);
+            using (var aes = Aes.Create())
+            {
+                aes.Key = Chave;
+                var iv = new byte[16];
+                if (dados.Length <= iv.Length)
+                    throw new CryptographicException("Texto protegido inválido");
+
+                Buffer.BlockCopy(dados, 0, iv, 0, iv.Length);
+                var texto = aes.DecryptCbc(dados.AsSpan(iv.Length), iv);
+                return Encoding.UTF8.GetString(texto);
+            }
+        }
+    }
+}
