@@ -98,8 +98,8 @@ namespace PDV.Data.Repository
                 evento.CorrelationId,
                 evento.Sequencia,
                 evento.Checksum,
-                empresaId,
-                terminalId,
+                EmpresaId = empresaId,
+                TerminalId = terminalId,
                 evento.OperadorId,
                 evento.CaixaId,
                 CreatedAt = DateTime.UtcNow.ToString("o")
