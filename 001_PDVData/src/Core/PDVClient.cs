@@ -1,5 +1,6 @@
 using Flurl.Http;
 using Newtonsoft.Json;
+using PDV.Data.Domain.Dto;
 using PDV.Data.Rest;
 using System;
 using System.Collections.Generic;
@@ -205,6 +206,22 @@ namespace PDV.Data.Core
             {
                 throw new Exception($"Erro ao enviar requisição, código de retorno da API: {response.StatusCode}");
             }
+        }
+
+        /// <summary>
+        /// Autentica o usuário da API no Gestor e aplica o token ao cliente.
+        /// </summary>
+        public static void Autenticar()
+        {
+            var result = Post<AutenticacaoResultDto>(Const.Endpoints.AUTENTICACAO, new
+            {
+                Usuario = AppInfo.DadosConexaoAPI.ApiUsuario,
+                Senha = AppInfo.DadosConexaoAPI.ApiSenha,
+                BancoDados = AppInfo.DadosConexaoAPI.ApiBancoDados
+            });
+
+            BearerToken = result?.AccessToken;
+            Client.WithOAuthBearerToken(BearerToken);
         }
 
         public static void AlterarTimeout(TimeSpan timeSpan)
