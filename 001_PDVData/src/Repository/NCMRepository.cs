@@ -46,10 +46,10 @@ namespace PDV.Data.Repository
                     versao AS Versao
                 FROM
                     ncm
-                 WHERE id = @Id";
+                 WHERE codigo = @Codigo";
 
             return dbConnection.QueryFirstOrDefault<NCM>(
-               sqlQueryGetByCodigo, new { Id = codigo });
+               sqlQueryGetByCodigo, new { Codigo = codigo });
         }       
     }
 }

@@ -32,7 +32,7 @@ namespace PDV.Data.Repository
                 const string sql = @"INSERT INTO venda_item (id, venda_id, produto_id, unidade_id, sequencia, unidade, quantidade, descricao, valor_unitario, valor_desconto, desconto_venda,
                                                     valor_acrescimo, valor_bruto, valor_liquido, cancelado, tipo_preco, ncm, cest, tributo_id, codigo_produto_interno, codigo_barra) 
                                             VALUES (@Id, @CodigoVenda, @CodigoProduto, @CodigoUnidade, @Sequencia, @Unidade, @Quantidade, @Descricao, @ValorUnitario, @ValorDesconto, @DescontoVenda,
-                                                    @ValorAcrescimo, @ValorBruto, @ValorLiquido, @Cancelado, @TipoPreco, @Ncm, @Cest, @TributoId, @CodigoProdutoInterno, @CodigoBarra)";
+                                                    @ValorAcrescimo, @ValorBruto, @ValorLiquido, @Cancelado, @TipoPreco, @NCM, @CEST, @TributoId, @CodigoProdutoInterno, @CodigoBarra)";
 
                 // Zero affected rows is treated as a failure even without a database exception.
                 if (conn.Execute(sql, item) == 0)
