@@ -10,16 +10,12 @@ namespace PDV.Data.Utils
     public static class Util
     {
         /// <summary>
-        /// Arredonda o valor para o número de casas informado (meio para cima); com truncar, as casas
-        /// excedentes são descartadas, como nos valores de tributos.
+        /// Arredonda o valor para o número de casas informado, com o meio para cima; com
+        /// arredondamentoABNT (NBR 5891, usado nos valores de tributos) o meio vai para o par.
         /// </summary>
-        public static decimal Valor(this decimal valor, int casas, bool truncar = false)
+        public static decimal Valor(this decimal valor, int casas, bool arredondamentoABNT = false)
         {
-            if (!truncar)
-                return Math.Round(valor, casas, MidpointRounding.AwayFromZero);
-
-            var fator = (decimal)Math.Pow(10, casas);
-            return Math.Truncate(valor * fator) / fator;
+            return Math.Round(valor, casas, arredondamentoABNT ? MidpointRounding.ToEven : MidpointRounding.AwayFromZero);
         }
 
         public static string GetTableName<T>()
