@@ -21,7 +21,6 @@ using PDV.Domain.Enum;
 using PDV.Data.Services;
 using PDV.Data.Rest;
 using PDV.Data.Controllers;
-using NFe.Utils;
 using Serilog;
 
 namespace PDV.Data.Controllers
