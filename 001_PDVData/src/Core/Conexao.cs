@@ -1,6 +1,8 @@
 using System;
 using System.Data;
 using System.Data.SQLite;
+using System.IO;
+using Dapper;
 
 namespace PDV.Data.Core
 {
@@ -24,7 +26,10 @@ namespace PDV.Data.Core
         {
             if (_conexaoCad == null)
             {
+                Directory.CreateDirectory(GetDataBaseDirectory());
                 _conexaoCad = new SQLiteConnection(GetConnectionString(DB_CAD));
+                _conexaoCad.Open();
+                _conexaoCad.Execute(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Schema", DB_CAD + ".sql")));
             }
             if (_conexaoCad.State != ConnectionState.Open)
             {
@@ -37,7 +42,10 @@ namespace PDV.Data.Core
         {
             if (_conexaoMov == null)
             {
+                Directory.CreateDirectory(GetDataBaseDirectory());
                 _conexaoMov = new SQLiteConnection(GetConnectionString(DB_MOV));
+                _conexaoMov.Open();
+                _conexaoMov.Execute(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Schema", DB_MOV + ".sql")));
             }
             if (_conexaoMov.State != ConnectionState.Open)
             {
