@@ -1,0 +1,136 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Dapper;
+using PDV.Data.Controllers;
+using PDV.Data.Core;
+using PDV.Data.Domain.Sistema;
+using PDV.Data.Repository;
+using PDV.Data.Request;
+using PDV.Domain.Enum;
+using PDV.Domain.Vendas;
+
+namespace PDV.Exemplo
+{
+    /// <summary>
+    /// Exemplo da biblioteca: o que o front end faz numa venda, do login ao fechamento do caixa.
+    /// </summary>
+    public static class Program
+    {
+        public static void Main()
+        {
+            // Pasta de dados nova a cada execução; a Conexao cria os bancos e aplica o schema.
+            Directory.CreateDirectory(Conexao.GetDataBaseDirectory());
+            foreach (var nome in new[] { Conexao.DB_CAD, Conexao.DB_MOV })
+                File.Delete(Conexao.GetDataBasePath(nome));
+            Conexao.GetConexaoCad().Execute(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "cadastro.sql")));
+
+            // Login e sessão
+            AppInfo.Operador = new LoginRepository().Login(new Usuario { Login = "caixa", Senha = "123" }).Single();
+            AppInfo.Empresa = new EmpresaRepository().GetAll().First();
+            AppInfo.ConfiguracaoGestor = new ConfiguracaoRepository().BuscarConfiguracao(AppInfo.Empresa.Id);
+            AppInfo.Terminal = new PDVTerminalRepository().GetById("1");
+            AppInfo.ConfiguracaoTerminal = new ConfiguracaoTerminal { AmbienteHomologacao = true };
+            Console.WriteLine($"Operador: {AppInfo.Operador.Nome} - Empresa: {AppInfo.Empresa} - Terminal: {AppInfo.Terminal.Descricao}");
+
+            // Abertura do caixa
+            var financeiro = new FinanceiroController();
+            var movimento = financeiro.AbrirMovimento(new AbrirMovimentoRequest
+            {
+                ContaCorrenteId = AppInfo.Operador.ContaCorrentePadraoId,
+                EmpresaId = AppInfo.Empresa.Id,
+                DataMovimento = DateTime.Today,
+                OperadorId = AppInfo.Operador.Id,
+                OperadorNome = AppInfo.Operador.Nome,
+                ValorAbertura = 100
+            }).Movimento;
+            Console.WriteLine($"Caixa aberto: {movimento}");
+
+            // Venda com dois itens e um pagamento em dinheiro
+            var venda = new Venda
+            {
+                DataVenda = DateTime.Today,
+                HoraVenda = DateTime.Now.ToShortTimeString(),
+                MovimentoId = movimento.Id,
+                EmpresaId = AppInfo.Empresa.Id,
+                TerminalId = AppInfo.Terminal.Id,
+                OperadorId = AppInfo.Operador.Id,
+                OperadorNome = AppInfo.Operador.Nome
+            };
+            new VendaRepository().Create(venda);
+
+            var produtos = new ProdutoRepository();
+            var itens = new List<VendaItem>
+            {
+                NovoItem(venda, produtos.GetProdutoPorCodigoBarra("7891000100103"), 2, 1),
+                NovoItem(venda, produtos.GetProdutoPorCodigoBarra("7891000100202"), 3, 2)
+            };
+            var itemRepository = new VendaItemRepository();
+            itens.ForEach(itemRepository.RegistrarItem);
+
+            venda.ValorBruto = itens.Sum(x => x.ValorBruto);
+            venda.ValorDesconto = 1.30m;
+            venda.ValorLiquido = venda.ValorBruto - venda.ValorDesconto;
+            var vendaController = new VendaController();
+            vendaController.AtualizarDescontoAcrescimo(venda);
+
+            var dinheiro = new TituloRepository().GetTituloDinheiroPadrao();
+            vendaController.RegistrarPagamento(new VendaPag
+            {
+                VendaId = venda.Id,
+                FuncionarioId = AppInfo.Operador.Id,
+                TituloId = dinheiro.Id,
+                TituloDescricao = dinheiro.Descricao,
+                TituloTipoTitulo = dinheiro.TipoTitulo,
+                TituloTipoRecebimento = dinheiro.TipoRecebimento,
+                Vencimento = DateTime.Today,
+                ValorPago = venda.ValorLiquido,
+                ValorInformado = 100
+            }, venda);
+
+            vendaController.FinalizarVenda(venda, itens);
+            vendaController.GerarDadosNotaFiscal(venda, itens);
+            vendaController.SalvarDadosNotaFiscal(venda);
+            Console.WriteLine($"{venda} - troco {venda.ValorTroco:N2} - NFC-e nº {venda.NotaFiscalNumero} série {venda.NotaFiscalSerie}");
+            foreach (var item in itens)
+                Console.WriteLine($"  {item.Sequencia} {item.Descricao}: {item.Quantidade} x {item.ValorUnitario:N2} - desconto {item.DescontoVenda:N2} = {item.ValorLiquido:N2}" +
+                                  $" | CFOP {item.NotaFiscalCFOP} CST {item.NotaFiscalCSTICMS} ICMS {item.NotaFiscalValorICMS:N2} ST {item.NotaFiscalValorICMSST:N2}" +
+                                  $" PIS {item.NotaFiscalValorPIS:N2} COFINS {item.NotaFiscalValorCOFINS:N2} tributos {item.NotaFiscalValorTributos:N2}");
+
+            // Totalização e fechamento do caixa
+            movimento = financeiro.TotalizarMovimento(movimento.Id);
+            var conferencia = new MovimentoTituloRepository().GetMovimentoTitulos(movimento.Id);
+            foreach (var titulo in conferencia)
+                titulo.ValorConferencia = titulo.Saldo;
+            financeiro.FecharMovimento(movimento.Id, conferencia);
+            movimento = financeiro.GetMovimentoById(movimento.Id);
+            Console.WriteLine($"Caixa {movimento.Situacao}: vendas {movimento.QtdeVenda} ({movimento.TotalVenda:N2}) - saldo {movimento.Saldo:N2}");
+            foreach (var titulo in conferencia.Where(x => x.Saldo != 0))
+                Console.WriteLine($"  {titulo.TituloDescricao}: entradas {titulo.ValorEntrada:N2} saídas {titulo.ValorSaida:N2} saldo {titulo.Saldo:N2}");
+        }
+
+        private static VendaItem NovoItem(Venda venda, PDV.Domain.Estoque.Produto produto, decimal quantidade, int sequencia)
+        {
+            return new VendaItem
+            {
+                Id = Guid.NewGuid().ToString(),
+                CodigoVenda = venda.Id,
+                CodigoProduto = produto.Id,
+                CodigoProdutoInterno = produto.CodigoInterno.ToString(),
+                CodigoBarra = produto.CodigoBarra,
+                CodigoUnidade = produto.CodigoUnidade,
+                Unidade = produto.Unidade,
+                Sequencia = sequencia,
+                Descricao = produto.Descricao,
+                Quantidade = quantidade,
+                ValorUnitario = produto.ValorVenda,
+                ValorBruto = quantidade * produto.ValorVenda,
+                ValorLiquido = quantidade * produto.ValorVenda,
+                NCM = produto.NCM,
+                CEST = produto.CEST,
+                TributoId = produto.TributoId
+            };
+        }
+    }
+}
