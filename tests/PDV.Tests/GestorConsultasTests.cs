@@ -21,7 +21,7 @@ namespace PDV.Tests
             using var gestor = new GestorTeste();
 
             var result = new FinanceiroController().ValidarLimiteCredito(
-                new PessoaValidarLimiteCreditoPDVRequestDto { PessoaCodigoGeral = "1", ValorUtilizar = valor });
+                new PessoaValidarLimiteCreditoPDVRequestDto { PessoaCodigoGeral = "C1", ValorUtilizar = valor });
 
             Assert.Equal(liberado, result.Liberado);
             Assert.Contains("Disponível: 600", result.Observacao);
@@ -33,8 +33,8 @@ namespace PDV.Tests
             using var gestor = new GestorTeste();
 
             var ex = Assert.Throws<Exception>(() => new FinanceiroController().ValidarLimiteCredito(
-                new PessoaValidarLimiteCreditoPDVRequestDto { PessoaCodigoGeral = "99", ValorUtilizar = 1 }));
-            Assert.Equal("Cliente 99 não encontrado no Gestor", ex.Message);
+                new PessoaValidarLimiteCreditoPDVRequestDto { PessoaCodigoGeral = "C9", ValorUtilizar = 1 }));
+            Assert.Equal("Cliente C9 não encontrado no Gestor", ex.Message);
         }
 
         [Fact]
@@ -55,10 +55,10 @@ namespace PDV.Tests
             using var gestor = new GestorTeste();
             var service = new ValeCreditoService();
 
-            Assert.Equal(new[] { "VC-0001", "VC-0002" }, service.BuscarValesDisponiveis("1", null).Data.Select(v => v.Numero));
-            Assert.Equal(50m, service.BuscarValesDisponiveis("1", "1").Data.Single().Saldo);
-            Assert.Empty(service.BuscarValesDisponiveis("1", "1", "VC-0002").Data);
-            Assert.Throws<ArgumentException>(() => service.BuscarValesDisponiveis(" ", "1"));
+            Assert.Equal(new[] { "VC-0001", "VC-0002" }, service.BuscarValesDisponiveis("C1", null).Data.Select(v => v.Numero));
+            Assert.Equal(50m, service.BuscarValesDisponiveis("C1", "E1").Data.Single().Saldo);
+            Assert.Empty(service.BuscarValesDisponiveis("C1", "E1", "VC-0002").Data);
+            Assert.Throws<ArgumentException>(() => service.BuscarValesDisponiveis(" ", "E1"));
         }
     }
 }
