@@ -165,6 +165,19 @@ namespace PDV.Tests
         }
 
         [Fact]
+        public void FechamentoComOGestorForaDoArGuardaOErroERelanca()
+        {
+            var gestor = new GestorTeste();
+            var mov = NovoMovimento();
+            gestor.Dispose();
+
+            var ex = Assert.ThrowsAny<Exception>(() => _sinc.SincronizarFechamentoMovimento(mov.Id));
+
+            Assert.Equal(SituacaoSincronizacaoPDV.Erro, _movimentos.Get(mov.Id).SincronizacaoSituacaoFechamento);
+            Assert.Equal(ex.Message, _movimentos.Get(mov.Id).SincronizacaoErroFechamento);
+        }
+
+        [Fact]
         public void AtualizarItensPendentesGuardaAsSituacoes()
         {
             var mov = NovoMovimento();
