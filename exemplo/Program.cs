@@ -9,6 +9,7 @@ using PDV.Data.Domain.Sistema;
 using PDV.Data.Repository;
 using PDV.Data.Request;
 using PDV.Domain.Enum;
+using PDV.Domain.Request;
 using PDV.Domain.Vendas;
 
 namespace PDV.Exemplo
@@ -108,6 +109,19 @@ namespace PDV.Exemplo
             Console.WriteLine($"Caixa {movimento.Situacao}: vendas {movimento.QtdeVenda} ({movimento.TotalVenda:N2}) - saldo {movimento.Saldo:N2}");
             foreach (var titulo in conferencia.Where(x => x.Saldo != 0))
                 Console.WriteLine($"  {titulo.TituloDescricao}: entradas {titulo.ValorEntrada:N2} saídas {titulo.ValorSaida:N2} saldo {titulo.Saldo:N2}");
+
+            // Envio ao Gestor (back office); stand-in: dotnet run --project stubs/Gestor -- --urls http://127.0.0.1:5080
+            AppInfo.DadosConexaoAPI = new ConfiguracaoConexaoLocal { ApiEnderecoServidor = "http://127.0.0.1:5080", ApiUsuario = "pdv", ApiSenha = "pdv123", ApiBancoDados = "gestor" };
+            PDVClient.InitNewClient();
+            PDVClient.Autenticar();
+            var sincronizacao = new SincronizacaoController();
+            sincronizacao.SincronizarVendasPendentes(movimento.Id);
+            sincronizacao.SincronizarFechamentoMovimento(movimento.Id);
+            sincronizacao.SincronizarMovimentoAPIGestor(movimento.Id);
+            foreach (var v in PDVClient.Get<List<SincronizarVendaPDVRequestDto>>("stub/armazem/vendas"))
+                Console.WriteLine($"Gestor guardou a venda {v.Venda.Sequencia}: {v.VendaItens.Count} itens, líquido {v.Venda.ValorLiquido:N2}, pago {v.VendaPagamentos.Sum(x => x.ValorPago):N2}");
+            foreach (var m in PDVClient.Get<List<SincronizarMovimentoPDVRequestDto>>("stub/armazem/movimentos"))
+                Console.WriteLine($"Gestor guardou o caixa {m.Movimento}: {m.Movimento.Situacao}, vendas {m.Movimento.TotalVenda:N2}, saldo {m.Movimento.Saldo:N2}, {m.Titulos.Count} títulos");
         }
 
         private static VendaItem NovoItem(Venda venda, PDV.Domain.Estoque.Produto produto, decimal quantidade, int sequencia)
