@@ -11,10 +11,10 @@ namespace PDV.Data.Converters
     public static class EnumConverter
     {
         /// <summary>
-        /// Several types map to codes with different names, and ContaCorrente and CreditoLoja both
+        /// Several types map to codes with different names, and ValeCredito and CreditoLoja both
         /// map to fpCreditoEmLoja, so the mapping is not one-to-one and cannot be reversed.
         /// </summary>
-        public static FormaPagamento ToFormaPagamento(TipoTituloPDV tipoTitulo)
+        public static FormaPagamento ToFormaPagamento(this TipoTituloPDV tipoTitulo)
         {
             switch (tipoTitulo)
             {
@@ -26,33 +26,33 @@ namespace PDV.Data.Converters
                     return FormaPagamento.fpCartaoCredito;
                 case TipoTituloPDV.CartaoDebito:
                     return FormaPagamento.fpCartaoDebito;
-                case TipoTituloPDV.ContaCliente:
-                    return FormaPagamento.fpCreditoEmLoja;
-                case TipoTituloPDV.Vale:
-                    return FormaPagamento.fpValeAlimentacao;
-                case TipoTituloPDV.ValeCombustivel:
-                    return FormaPagamento.fpValeRefeicao;
-                case TipoTituloPDV.ValeRefeicao:
-                    return FormaPagamento.fpValePresente;
-                case TipoTituloPDV.ValeAlimentacao:
-                    return FormaPagamento.fpValeCombustivel;
-                case TipoTituloPDV.ValeCompras:
-                    return FormaPagamento.fpDuplicataMercantil;
-                case TipoTituloPDV.Convenio:
-                    return FormaPagamento.fpBoletoBancario;
-                case TipoTituloPDV.InterPagamento:
-                    return FormaPagamento.fpSemPagamento;
-                case TipoTituloPDV.CartaoFidelidade:
-                    return FormaPagamento.fpOutro;
-                case TipoTituloPDV.PIXTransferencia:
-                    return FormaPagamento.fpDepositoBancario;
-                case TipoTituloPDV.PIXQRCode:
-                    return FormaPagamento.fpPagamentoInstantaneoPIX;
-                case TipoTituloPDV.PIXTeclado:
-                    return FormaPagamento.fpTransferenciabancario;
-                case TipoTituloPDV.SemPagamento:
-                    return FormaPagamento.fpProgramadefidelidade;
                 case TipoTituloPDV.CreditoLoja:
+                    return FormaPagamento.fpCreditoEmLoja;
+                case TipoTituloPDV.ValeAlimentacao:
+                    return FormaPagamento.fpValeAlimentacao;
+                case TipoTituloPDV.ValeRefeicao:
+                    return FormaPagamento.fpValeRefeicao;
+                case TipoTituloPDV.ValePresente:
+                    return FormaPagamento.fpValePresente;
+                case TipoTituloPDV.ValeCombustivel:
+                    return FormaPagamento.fpValeCombustivel;
+                case TipoTituloPDV.DuplicataMercantil:
+                    return FormaPagamento.fpDuplicataMercantil;
+                case TipoTituloPDV.BoletoBancario:
+                    return FormaPagamento.fpBoletoBancario;
+                case TipoTituloPDV.SemPagamento:
+                    return FormaPagamento.fpSemPagamento;
+                case TipoTituloPDV.Outro:
+                    return FormaPagamento.fpOutro;
+                case TipoTituloPDV.DepositoBancario:
+                    return FormaPagamento.fpDepositoBancario;
+                case TipoTituloPDV.PagamentoInstantaneoPIX:
+                    return FormaPagamento.fpPagamentoInstantaneoPIX;
+                case TipoTituloPDV.Transferenciabancaria:
+                    return FormaPagamento.fpTransferenciabancario;
+                case TipoTituloPDV.Programadefidelidade:
+                    return FormaPagamento.fpProgramadefidelidade;
+                case TipoTituloPDV.ValeCredito:
                     return FormaPagamento.fpCreditoEmLoja;
                 // A value added to TipoTituloPDV without a case here throws rather than falling
                 // back to fpOutro.

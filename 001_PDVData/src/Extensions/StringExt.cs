@@ -1,3 +1,4 @@
+using System;
 using System.Globalization;
 using System.Linq;
 using System.Text;
@@ -72,6 +73,14 @@ namespace PDV.Data.Extensions
                     sb.Append(c);
             }
             return sb.ToString().Trim();
+        }
+
+        /// <summary>
+        /// Sigla da UF ("SP") para o estado da NF-e; uma sigla desconhecida lança ArgumentException.
+        /// </summary>
+        public static DFe.Classes.Entidades.Estado EstadoSigla(this string uf)
+        {
+            return Enum.Parse<DFe.Classes.Entidades.Estado>(uf.Trim().ToUpperInvariant());
         }
     }
 }

@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using PDV.Data.Enums;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Reflection;
 
@@ -37,6 +39,27 @@ namespace PDV.Data.Utils
                 throw new ApplicationException($"Classe {type.Name} sem atributo Table");
 
             return atributo.Name;
+        }
+
+        /// <summary>
+        /// Pasta dos XML fiscais: XML/{CNPJ do emitente}/{tipo} na pasta da aplicação; criar a cria se não existir.
+        /// </summary>
+        public static string GetDiretorioXML(TipoDiretorioXML tipo, string cnpj, bool criar = true)
+        {
+            var diretorio = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "XML", cnpj ?? string.Empty, tipo.ToString());
+            if (criar)
+                Directory.CreateDirectory(diretorio);
+            return diretorio;
+        }
+
+        /// <summary>
+        /// Grava o XML na pasta do tipo, como {data e hora}-{nome}.xml, e devolve o caminho.
+        /// </summary>
+        public static string SalvarArquivoXML(string xml, string nome, TipoDiretorioXML tipo, string cnpj)
+        {
+            var arquivo = Path.Combine(GetDiretorioXML(tipo, cnpj), $"{DateTime.Now:yyyyMMddHHmmssfff}-{nome}.xml");
+            File.WriteAllText(arquivo, xml);
+            return arquivo;
         }
     }
 }
