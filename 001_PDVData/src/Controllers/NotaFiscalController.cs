@@ -374,8 +374,10 @@ namespace PDV.Data.Controllers
                 result.SituacaoNFe = SituacaoNFePDV.Contingencia;
                 // The emission type, justification and contingency time are changed after the
                 // first signature. GerarDadosContingencia therefore signs again, so the saved XML
-                // carries a signature that matches its final content.
+                // carries a signature that matches its final content; tpEmis is part of the access
+                // key, so the key is taken again.
                 GerarDadosContingencia(nfe, configuracaoServico);
+                result.ChaveAcesso = nfe.infNFe.Id.Substring(3);
                 nfeProc = ExtNFe.ObterXmlString(nfe);
             }
 
@@ -1554,8 +1556,12 @@ namespace PDV.Data.Controllers
             nfe.infNFe.ide.dhCont = DateTime.Now;
 
             // Re-signing is required because tpEmis, xJust and dhCont inside infNFe were altered
-            // after the first signature.
+            // after the first signature. The new key goes into the QR code too.
             nfe.Assina(cfgServico);
+            if (nfe.infNFeSupl != null)
+            {
+                nfe.infNFeSupl.qrCode = ExtinfNFeSupl.ObterUrlQrCode(nfe.infNFeSupl, nfe, VersaoQrCode.QrCodeVersao2, AppInfo.ConfiguracaoGestor.CSC_ID, AppInfo.ConfiguracaoGestor.CSC_Numero);
+            }
 
             return nfe;
         }
