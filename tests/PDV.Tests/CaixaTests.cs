@@ -128,5 +128,47 @@ namespace PDV.Tests
             Assert.Null(_financeiro.GetMovimentoOperador());
             Assert.Equal(2, Abrir().Sequencia);
         }
+            [Theory]
+        [InlineData("conta", "Nenhuma conta-corrente informada.")]
+        [InlineData("empresa", "Nenhuma empresa informada.")]
+        [InlineData("contaPadrao", "Conta corrente padrão não informada nas configurações.")]
+        [InlineData("tituloAbertura", "Titulo padrão de abertura de caixa não informado nas configurações.")]
+        [InlineData("segundo", "Já existe movimento em aberto para a conta-corrente informada.")]
+        public void AbrirMovimentoRecusa(string falta, string mensagem)
+        {
+            var pedido = Pedido();
+            if (falta == "conta") pedido.ContaCorrenteId = null;
+            if (falta == "empresa") pedido.EmpresaId = "";
+            if (falta == "contaPadrao") AppInfo.ConfiguracaoGestor.ContaCorrentePadraoId = null;
+            if (falta == "tituloAbertura") AppInfo.ConfiguracaoGestor.TituloAberturaCaixaPadraoId = null;
+            if (falta == "segundo") Abrir();
+
+            Assert.Equal(mensagem, Assert.Throws<Exception>(() => _financeiro.AbrirMovimento(pedido)).Message);
+            Assert.Equal(falta == "segundo" ? 1 : 0, Conexao.GetConexaoMov().ExecuteScalar<int>("SELECT COUNT(*) FROM movimento"));
+        }
+
+        [Fact]
+        public void TotalizarMovimentoFalhaComTituloDoPagamentoApagado()
+        {
+            var mov = Abrir();
+            Vender(mov, SituacaoVendaPDV.Faturado, ("T2", 35));
+            _financeiro.TotalizarMovimento(mov.Id);
+            Conexao.GetConexaoCad().Execute("DELETE FROM titulo WHERE id = @Id", new { Id = "T2" });
+
+            Assert.Equal("Título da venda não encontrada", Assert.Throws<Exception>(() => _financeiro.TotalizarMovimento(mov.Id)).Message);
+            // nada do recálculo que falhou fica gravado
+            Assert.Equal(100m, new MovimentoTituloRepository().GetMovimentoTitulos(mov.Id, "T1").Single().Saldo);
+            Assert.Equal("Movimento não encontrado.", Assert.Throws<Exception>(() => _financeiro.TotalizarMovimento("X")).Message);
+        }
+
+        [Fact]
+        public void FecharMovimentoRecusaDesconhecidoOuJaFechado()
+        {
+            Assert.Equal("Movimento não informado.", Assert.Throws<Exception>(() => _financeiro.FecharMovimento("X", new List<MovimentoTitulo>())).Message);
+            var mov = Abrir();
+            _financeiro.FecharMovimento(mov.Id, new List<MovimentoTitulo>());
+
+            Assert.Equal("Movimento já finalizado.", Assert.Throws<Exception>(() => _financeiro.FecharMovimento(mov.Id, new List<MovimentoTitulo>())).Message);
+        }
     }
 }

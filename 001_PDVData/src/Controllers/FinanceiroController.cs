@@ -213,7 +213,7 @@ namespace PDV.Data.Controllers
             movimento.Saldo = 0;
 
             var listaTitulos = _tituloRepository.GetAllTitulos();
-            var conexao = Conexao.GetConexaoCad();
+            var conexao = Conexao.GetConexaoMov();
             using (var trans = conexao.BeginTransaction())
             {
                 // Makes sure there is exactly one row per payment type for this session: it
