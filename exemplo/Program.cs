@@ -2,10 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using Dapper;
 using PDV.Data.Controllers;
 using PDV.Data.Core;
 using PDV.Data.Domain.Sistema;
+using PDV.Data.Extensions;
 using PDV.Data.Repository;
 using PDV.Data.Request;
 using PDV.Domain.Enum;
@@ -98,6 +101,19 @@ namespace PDV.Exemplo
                 Console.WriteLine($"  {item.Sequencia} {item.Descricao}: {item.Quantidade} x {item.ValorUnitario:N2} - desconto {item.DescontoVenda:N2} = {item.ValorLiquido:N2}" +
                                   $" | CFOP {item.NotaFiscalCFOP} CST {item.NotaFiscalCSTICMS} ICMS {item.NotaFiscalValorICMS:N2} ST {item.NotaFiscalValorICMSST:N2}" +
                                   $" PIS {item.NotaFiscalValorPIS:N2} COFINS {item.NotaFiscalValorCOFINS:N2} tributos {item.NotaFiscalValorTributos:N2}");
+
+            // NFC-e da venda, autorizada pelo substituto da autoridade fiscal (stubs/NFe), com um certificado A1 de teste
+            using (var rsa = RSA.Create(2048))
+            {
+                var pedido = new CertificateRequest("CN=MERCADO EXEMPLO LTDA:11222333000181", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+                using var certificado = pedido.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(1));
+                AppInfo.ConfiguracaoGestor.CertificadoDigitalArquivo = Convert.ToBase64String(certificado.Export(X509ContentType.Pfx, "1234"));
+            }
+            AppInfo.ConfiguracaoGestor.CertificadoDigitalSenha = "1234".Encrypt();
+            var notaFiscal = new NotaFiscalController();
+            notaFiscal.InicializarServicoNFe().Wait();
+            var nfce = notaFiscal.AutorizarNFe(new AutorizarNFeRequest { Venda = venda, Itens = itens, Pagamentos = vendaController.GetAllPagamentosByVendaId(venda.Id).ToList() });
+            Console.WriteLine($"NFC-e {nfce.SituacaoNFe} (cStat {nfce.Cstat}): chave {nfce.ChaveAcesso} - protocolo {nfce.Protocolo}");
 
             // Totalização e fechamento do caixa
             movimento = financeiro.TotalizarMovimento(movimento.Id);
