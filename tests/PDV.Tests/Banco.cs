@@ -33,6 +33,7 @@ namespace PDV.Tests
         protected static void ApagarBancos()
         {
             Conexao.ResetConexao();
+            Directory.CreateDirectory(Conexao.GetDataBaseDirectory());
             foreach (var nome in new[] { Conexao.DB_CAD, Conexao.DB_MOV })
                 File.Delete(Conexao.GetDataBasePath(nome));
         }
