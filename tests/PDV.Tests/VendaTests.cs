@@ -16,7 +16,7 @@ namespace PDV.Tests
     {
         protected readonly VendaController Controller = new VendaController();
 
-        protected static Venda NovaVenda(decimal bruto, decimal desconto = 0, decimal acrescimo = 0)
+        internal static Venda NovaVenda(decimal bruto, decimal desconto = 0, decimal acrescimo = 0)
         {
             var venda = new Venda
             {
@@ -27,7 +27,7 @@ namespace PDV.Tests
             return venda;
         }
 
-        protected static VendaItem NovoItem(Venda venda, string produtoId, decimal valor)
+        internal static VendaItem NovoItem(Venda venda, string produtoId, decimal valor)
         {
             var p = new ProdutoRepository().GetById(produtoId);
             var item = new VendaItem
@@ -39,7 +39,7 @@ namespace PDV.Tests
             return item;
         }
 
-        protected static Venda Gravada(Venda venda) => new VendaRepository().GetAll(new GetAllVendaRequest { MovimentoId = "M1" }).Single(v => v.Id == venda.Id);
+        internal static Venda Gravada(Venda venda) => new VendaRepository().GetAll(new GetAllVendaRequest { MovimentoId = "M1" }).Single(v => v.Id == venda.Id);
 
         [Fact]
         public void C1_RegistraCancelaELista()
@@ -132,6 +132,21 @@ namespace PDV.Tests
             // ST: base 9,50 x 1,40 = 13,30; 13,30 x 18% - 1,71 = 0,68.
             Assert.Equal(("5405", 1.71m, 13.30m, 0.68m), (salvos[1].NotaFiscalCFOP, salvos[1].NotaFiscalValorICMS, salvos[1].NotaFiscalBaseICMSST, salvos[1].NotaFiscalValorICMSST));
             Assert.Equal((0.65m, 0.65m, 3.00m), (itens[0].NotaFiscalAliquotaPIS, itens[0].NotaFiscalValorPIS, itens[0].NotaFiscalValorCOFINS));
+        }
+
+        [Theory]
+        [InlineData(10, 0)]
+        [InlineData(0, 10)]
+        public void RateioPelaParticipacaoUltimoItemFicaComADiferenca(int desconto, int acrescimo)
+        {
+            var venda = NovaVenda(30m, desconto, acrescimo);
+            var itens = Enumerable.Range(0, 3).Select(_ => NovoItem(venda, "P1", 10m)).ToList();
+
+            Controller.FinalizarVenda(venda, itens);
+
+            var rateio = desconto > 0 ? itens.Select(i => i.DescontoVenda) : itens.Select(i => i.ValorAcrescimo);
+            Assert.Equal(new[] { 3.33m, 3.33m, 3.34m }, rateio);
+            Assert.Equal(venda.ValorLiquido, new VendaItemRepository().GetAllItensByVendaId(venda.Id).Sum(i => i.ValorLiquido));
         }
     }
 }
