@@ -71,10 +71,13 @@ namespace PDV.Tests
         [InlineData("01", null, 100, 0.65, 0.65, 3.00)]
         [InlineData("01", "R2", 82, 0.65, 0.53, 2.46)] // base sem o ICMS de 18,00
         [InlineData("02", null, 100, 1.65, 1.65, 7.60)] // alíquotas diferenciadas do tributo
+        [InlineData("02", null, 100, 2.10, 2.10, 9.00, true)] // alíquotas diferenciadas do produto
         [InlineData("03", null, 0, 0.65, 0.01, 0.03)]   // por quantidade
         [InlineData("49", null, 0, 0, 0, 0)]
-        public void PisCofinsPorCst(string cst, string regra, decimal basePis, decimal aliqPis, decimal pis, decimal cofins)
+        public void PisCofinsPorCst(string cst, string regra, decimal basePis, decimal aliqPis, decimal pis, decimal cofins, bool aliquotaDoProduto = false)
         {
+            if (aliquotaDoProduto)
+                Conexao.GetConexaoCad().Execute("UPDATE produto SET aliq_pis_dif = 2.1, aliq_cofins_dif = 9 WHERE id = 'P1'");
             var item = Gerar("000", cstPisCofins: cst, regraPisCofins: regra);
 
             Assert.Equal((basePis, basePis, aliqPis, pis, cofins), (item.NotaFiscalBasePIS, item.NotaFiscalBaseCOFINS, item.NotaFiscalAliquotaPIS, item.NotaFiscalValorPIS, item.NotaFiscalValorCOFINS));

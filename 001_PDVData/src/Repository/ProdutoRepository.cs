@@ -113,7 +113,8 @@ namespace PDV.Data.Repository
             produto.percentual_mva AS PercentualMVA,
             produto_referencia.codigo_barra as CodigoBarraReferencia,
             produto.codigo_referencia as CodigoReferencia,
-            produto.codigo_beneficio_fiscal AS CodigoBeneficioFiscal
+            produto.codigo_beneficio_fiscal AS CodigoBeneficioFiscal,
+            produto.aliq_pis_dif AS AliqPisDif, produto.aliq_cofins_dif AS AliqCofinsDif
             FROM produto
             inner join unidade on unidade.id = produto.codigo_unidade
             left join produto_referencia on produto_referencia.produto_id = produto.id 
