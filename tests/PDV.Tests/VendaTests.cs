@@ -112,6 +112,13 @@ namespace PDV.Tests
             var salvos = new VendaItemRepository().GetAllItensByVendaId(venda.Id).OrderBy(i => i.CodigoProduto).ToList();
             Assert.Equal(new[] { 2.50m, 7.50m }, salvos.Select(i => i.DescontoVenda));
             Assert.Equal(new[] { 27.50m, 82.50m }, salvos.Select(i => i.ValorLiquido));
+
+            // Vendas faturadas pendentes de sincronização, como o SincronizacaoController as busca.
+            var pendentes = new GetAllVendaRequest { MovimentoId = "M1", SituacaoVenda = SituacaoVendaPDV.Faturado, SituacaoSincronizacao = { SituacaoSincronizacaoPDV.NaoSincronizado, SituacaoSincronizacaoPDV.Erro } };
+            Assert.Equal(venda.Id, new VendaRepository().GetAll(pendentes).Single().Id);
+            venda.SincronizacaoSituacao = SituacaoSincronizacaoPDV.Sincronizado;
+            new VendaRepository().AtualizarSituacaoSincronizacao(venda);
+            Assert.Empty(new VendaRepository().GetAll(pendentes));
         }
 
         [Fact]
