@@ -274,7 +274,7 @@ namespace PDV.Data.Pix
             {
                 // Every status starting with REMOVIDA becomes Cancelada, whichever party removed
                 // the charge.
-                _transacaoRepo.MarcarTerminal(transacao.Id, StatusCobrancaPixPDV.Cancelado, gatewayRaw: consulta.RawResponseJson);
+                _transacaoRepo.MarcarTerminal(transacao.Id, StatusCobrancaPixPDV.Cancelado, gatewayResposta: consulta.RawResponseJson);
                 transacao.Status = StatusCobrancaPixPDV.Cancelado;
                 return MapStatus(transacao);
             }

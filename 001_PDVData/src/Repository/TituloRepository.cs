@@ -17,7 +17,7 @@ namespace PDV.Data.Repository
         private const string SQL_TITULO = @"SELECT 
                             id, descricao, tipo_titulo as TipoTitulo, tipo_recebimento as TipoRecebimento, 
                             exigir_emissao_nfce as ExigirEmissaoNFCe, codigo_pdv as CodigoPDV, abrir_gaveta as AbrirGaveta, gerar_parcelas as GerarParcelas, solicitar_dados_cartao as SolicitarDadosCartao,
-                            codigo_interno as CodigoInterno
+                            codigo_interno as CodigoInterno, tipo_pix as TipoPix, conta_corrente_id as ContaCorrenteId
                             FROM titulo";
 
 

@@ -141,7 +141,7 @@ namespace PDV.Data.Repository
 
         /// <summary>Transição atômica pendente→Expirada|Cancelada.</summary>
         public bool MarcarTerminal(string id, StatusCobrancaPixPDV status,
-            string motivoCancelamento, string gatewayResposta)
+            string motivoCancelamento = null, string gatewayResposta = null)
         {
             // motivo_cancelamento is always overwritten, including with null. gateway_resposta
             // keeps its previous value when null is passed.

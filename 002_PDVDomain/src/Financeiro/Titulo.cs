@@ -60,5 +60,17 @@ namespace PDV.Domain.Financeiro
         /// </summary>
         [Column("codigo_interno")]
         public int CodigoInterno { get; set; }
+
+        /// <summary>
+        /// Tipo do PIX (interno ou gateway) dos títulos de pagamento instantâneo
+        /// </summary>
+        [Column("tipo_pix")]
+        public TipoPixPDV? TipoPix { get; set; }
+
+        /// <summary>
+        /// Conta corrente (chave PIX e credencial bancária) das cobranças PIX gateway
+        /// </summary>
+        [Column("conta_corrente_id")]
+        public string ContaCorrenteId { get; set; }
     }
 }
