@@ -119,12 +119,12 @@ namespace PDV.Tests
                 new { Pfx = Convert.ToBase64String(sicoob.Pfx), Senha = SicoobFixture.SenhaCertificado.Encrypt() });
             cad.Execute(@"INSERT INTO banco_api_credencial (id, empresa_id, banco, apelido, ambiente, client_id, client_secret_protegido, ativo)
                           VALUES (@Id, 'E1', '756', 'Sicoob', 2, @ClientId, @Segredo, 1)",
-                new[] { new { Id = "CRED1", ClientId = SicoobFixture.ClientId, Segredo = SicoobFixture.ClientSecret.Encrypt() },
-                        new { Id = "CRED2", ClientId = SicoobFixture.ClientId, Segredo = "outro-segredo".Encrypt() } });
-            cad.Execute("INSERT INTO conta_corrente (id, descricao, chave_pix, banco_api_credencial_id) VALUES ('CC2', 'Sicoob', @Chave, 'CRED1')",
+                new[] { new { Id = "CRED9", ClientId = SicoobFixture.ClientId, Segredo = SicoobFixture.ClientSecret.Encrypt() },
+                        new { Id = "CRED8", ClientId = SicoobFixture.ClientId, Segredo = "outro-segredo".Encrypt() } });
+            cad.Execute("INSERT INTO conta_corrente (id, descricao, chave_pix, banco_api_credencial_id) VALUES ('CC9', 'Sicoob', @Chave, 'CRED9')",
                 new { Chave = "11.222.333/0001-81" });
             cad.Execute(@"INSERT INTO titulo (id, descricao, tipo_titulo, tipo_recebimento, codigo_pdv, codigo_interno, tipo_pix, conta_corrente_id)
-                          VALUES ('T9', 'PIX', 'PagamentoInstantaneoPIX', 'AVista', '9', 9, @TipoPix, 'CC2')", new { TipoPix = (int)TipoPixPDV.Gateway });
+                          VALUES ('T9', 'PIX', 'PagamentoInstantaneoPIX', 'AVista', '9', 9, @TipoPix, 'CC9')", new { TipoPix = (int)TipoPixPDV.Gateway });
         }
 
         [Fact]
@@ -191,7 +191,7 @@ namespace PDV.Tests
             var t = _transacoes.GetById(cob.Id);
             Assert.Equal(StatusCobrancaPixPDV.Cancelado, t.Status);
             Assert.Equal("cliente desistiu", t.MotivoCancelamento);
-            var cred = new BancoApiCredencialRepository().GetById("CRED1");
+            var cred = new BancoApiCredencialRepository().GetById("CRED9");
             var noBanco = await new SicoobPixProvider(new SicoobApiClient(new SicoobOAuthClient())).ConsultarCobrancaAsync(cred, cob.TxId);
             Assert.Equal("REMOVIDA_PELO_USUARIO_RECEBEDOR", noBanco.Status);
         }
@@ -224,10 +224,10 @@ namespace PDV.Tests
                 case "valor zero": valor = 0; break;
                 case "não é PIX gateway": titulo = "T1"; mensagem = PixErrors.TITULO_NAO_E_PIX_GATEWAY; break;
                 case "sem conta": cad.Execute("UPDATE titulo SET conta_corrente_id = NULL WHERE id = 'T9'"); mensagem = PixErrors.TITULO_SEM_CONTA_CORRENTE; break;
-                case "sem chave": cad.Execute("UPDATE conta_corrente SET chave_pix = NULL WHERE id = 'CC2'"); mensagem = PixErrors.CONTA_SEM_CHAVE_PIX; break;
-                case "chave inválida": cad.Execute("UPDATE conta_corrente SET chave_pix = @C WHERE id = 'CC2'", new { C = "11.222.333/0001-80" }); mensagem = PixErrors.CHAVE_PIX_INVALIDA; break;
-                case "sem credencial": cad.Execute("UPDATE conta_corrente SET banco_api_credencial_id = NULL WHERE id = 'CC2'"); mensagem = PixErrors.CONTA_SEM_CREDENCIAL_VINCULADA; break;
-                case "credencial recusada": cad.Execute("UPDATE conta_corrente SET banco_api_credencial_id = 'CRED2' WHERE id = 'CC2'"); mensagem = PixErrors.AUTENTICACAO_FALHOU; break;
+                case "sem chave": cad.Execute("UPDATE conta_corrente SET chave_pix = NULL WHERE id = 'CC9'"); mensagem = PixErrors.CONTA_SEM_CHAVE_PIX; break;
+                case "chave inválida": cad.Execute("UPDATE conta_corrente SET chave_pix = @C WHERE id = 'CC9'", new { C = "11.222.333/0001-80" }); mensagem = PixErrors.CHAVE_PIX_INVALIDA; break;
+                case "sem credencial": cad.Execute("UPDATE conta_corrente SET banco_api_credencial_id = NULL WHERE id = 'CC9'"); mensagem = PixErrors.CONTA_SEM_CREDENCIAL_VINCULADA; break;
+                case "credencial recusada": cad.Execute("UPDATE conta_corrente SET banco_api_credencial_id = 'CRED8' WHERE id = 'CC9'"); mensagem = PixErrors.AUTENTICACAO_FALHOU; break;
             }
 
             var ex = await Assert.ThrowsAsync(excecao, () => _servico.GerarCobrancaAsync(titulo, "V1", valor));
