@@ -55,10 +55,8 @@ namespace Sicoob.Stub
             Console.WriteLine($"Certificado A1 de teste: {Path.Combine(dir, "cliente.pfx")} (senha {senha})");
             Console.WriteLine($"Pagar: POST https://127.0.0.1:{stub.Porta}/stub/cob/{{txid}}/pagar  {{\"pagador\":{{\"nome\":\"...\",\"cpf\":\"...\"}}}}");
 
-            var fim = new TaskCompletionSource();
-            Console.CancelKeyPress += (_, e) => { e.Cancel = true; fim.TrySetResult(); };
-            AppDomain.CurrentDomain.ProcessExit += (_, _) => fim.TrySetResult();
-            await fim.Task;
+            // até Ctrl+C ou SIGTERM
+            await stub.AguardarParadaAsync();
         }
     }
 }
