@@ -2,13 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Security.Cryptography;
+using System.Net.Http;
 using System.Security.Cryptography.X509Certificates;
+using System.Text;
 using Dapper;
 using PDV.Data.Controllers;
 using PDV.Data.Core;
 using PDV.Data.Domain.Sistema;
-using PDV.Data.Extensions;
+using PDV.Data.Pix;
 using PDV.Data.Repository;
 using PDV.Data.Request;
 using PDV.Domain.Enum;
@@ -29,6 +30,10 @@ namespace PDV.Exemplo
             foreach (var nome in new[] { Conexao.DB_CAD, Conexao.DB_MOV })
                 File.Delete(Conexao.GetDataBasePath(nome));
             Conexao.GetConexaoCad().Execute(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "cadastro.sql")));
+
+            // Certificado A1 da empresa (NFC-e e PIX): o de teste que o substituto do Sicoob emite ao subir
+            var pfx = Path.Combine(Environment.GetEnvironmentVariable("SICOOB_STUB_DIR") ?? Path.Combine(Path.GetTempPath(), "sicoob-stub"), "cliente.pfx");
+            Conexao.GetConexaoCad().Execute("UPDATE configuracao SET certificado_digital_arquivo = @Arquivo", new { Arquivo = Convert.ToBase64String(File.ReadAllBytes(pfx)) });
 
             // Login e sessão
             AppInfo.Operador = new LoginRepository().Login(new Usuario { Login = "caixa", Senha = "123" }).Single();
@@ -79,37 +84,45 @@ namespace PDV.Exemplo
             var vendaController = new VendaController();
             vendaController.AtualizarDescontoAcrescimo(venda);
 
-            var dinheiro = new TituloRepository().GetTituloDinheiroPadrao();
+            // Pagamento por PIX: cobrança no Sicoob (substituto stubs/Sicoob), paga lá como o banco do pagador faria
+            var pix = new CobrancaPixService();
+            var cobranca = pix.GerarCobrancaAsync("T3", venda.Id, venda.ValorLiquido).GetAwaiter().GetResult();
+            Console.WriteLine($"PIX {cobranca.TxId} {cobranca.Valor:N2} ({cobranca.Status}): {cobranca.QrCodePayload}");
+            using (var handler = new HttpClientHandler())
+            {
+                handler.ClientCertificates.Add(X509CertificateLoader.LoadPkcs12FromFile(pfx, "1234"));
+                new HttpClient(handler).PostAsync($"https://api.sicoob.com.br/stub/cob/{cobranca.TxId}/pagar",
+                    new StringContent("{\"pagador\":{\"nome\":\"Fulano de Tal\",\"cpf\":\"12345678909\"}}", Encoding.UTF8, "application/json"))
+                    .GetAwaiter().GetResult().EnsureSuccessStatusCode();
+            }
+            var statusPix = pix.ConsultarStatusAsync(cobranca.Id).GetAwaiter().GetResult();
+            Console.WriteLine($"PIX {cobranca.TxId}: {statusPix.Status} - {statusPix.PagadorNome} {statusPix.EndToEndId}");
+
+            var tituloPix = new TituloRepository().GetById("T3");
             vendaController.RegistrarPagamento(new VendaPag
             {
                 VendaId = venda.Id,
                 FuncionarioId = AppInfo.Operador.Id,
-                TituloId = dinheiro.Id,
-                TituloDescricao = dinheiro.Descricao,
-                TituloTipoTitulo = dinheiro.TipoTitulo,
-                TituloTipoRecebimento = dinheiro.TipoRecebimento,
+                TituloId = tituloPix.Id,
+                TituloDescricao = tituloPix.Descricao,
+                TituloTipoTitulo = tituloPix.TipoTitulo,
+                TituloTipoRecebimento = tituloPix.TipoRecebimento,
                 Vencimento = DateTime.Today,
                 ValorPago = venda.ValorLiquido,
-                ValorInformado = 100
+                ValorInformado = venda.ValorLiquido
             }, venda);
+            pix.VincularVenda(cobranca.Id, venda.Id);
 
             vendaController.FinalizarVenda(venda, itens);
             vendaController.GerarDadosNotaFiscal(venda, itens);
             vendaController.SalvarDadosNotaFiscal(venda);
-            Console.WriteLine($"{venda} - troco {venda.ValorTroco:N2} - NFC-e nº {venda.NotaFiscalNumero} série {venda.NotaFiscalSerie}");
+            Console.WriteLine($"{venda} - NFC-e nº {venda.NotaFiscalNumero} série {venda.NotaFiscalSerie}");
             foreach (var item in itens)
                 Console.WriteLine($"  {item.Sequencia} {item.Descricao}: {item.Quantidade} x {item.ValorUnitario:N2} - desconto {item.DescontoVenda:N2} = {item.ValorLiquido:N2}" +
                                   $" | CFOP {item.NotaFiscalCFOP} CST {item.NotaFiscalCSTICMS} ICMS {item.NotaFiscalValorICMS:N2} ST {item.NotaFiscalValorICMSST:N2}" +
                                   $" PIS {item.NotaFiscalValorPIS:N2} COFINS {item.NotaFiscalValorCOFINS:N2} tributos {item.NotaFiscalValorTributos:N2}");
 
-            // NFC-e da venda, autorizada pelo substituto da autoridade fiscal (stubs/NFe), com um certificado A1 de teste
-            using (var rsa = RSA.Create(2048))
-            {
-                var pedido = new CertificateRequest("CN=MERCADO EXEMPLO LTDA:11222333000181", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
-                using var certificado = pedido.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(1));
-                AppInfo.ConfiguracaoGestor.CertificadoDigitalArquivo = Convert.ToBase64String(certificado.Export(X509ContentType.Pfx, "1234"));
-            }
-            AppInfo.ConfiguracaoGestor.CertificadoDigitalSenha = "1234".Encrypt();
+            // NFC-e da venda, autorizada pelo substituto da autoridade fiscal (stubs/NFe)
             var notaFiscal = new NotaFiscalController();
             notaFiscal.InicializarServicoNFe().Wait();
             var nfce = notaFiscal.AutorizarNFe(new AutorizarNFeRequest { Venda = venda, Itens = itens, Pagamentos = vendaController.GetAllPagamentosByVendaId(venda.Id).ToList() });

@@ -1,15 +1,17 @@
--- Cadastro de exemplo (empresa, configuração, operador, terminal, títulos e dois produtos com seus tributos)
+-- Cadastro de exemplo (empresa, configuração, operador, terminal, títulos, credencial PIX e dois produtos com seus tributos)
 INSERT OR REPLACE INTO estado (id, uf, nome, aliq_ibs) VALUES ('35', 'SP', 'São Paulo', 0);
 INSERT OR REPLACE INTO cidade (id, nome, codigo_ibge, uf) VALUES ('3550308', 'São Paulo', '3550308', 'SP');
 
 INSERT OR REPLACE INTO empresa (id, nome_fantasia, razao_social, cnpj_cpf, ie_rg, cidade_id, regime_tributario, regime_especial_tributacao, tipo_pessoa, logradouro, numero, cep, bairro, uf)
 VALUES ('E1', 'Mercado Exemplo', 'Mercado Exemplo Ltda', '11.222.333/0001-81', '111111111111', '3550308', 3, 0, 1, 'Rua das Flores', '100', '01001-000', 'Centro', 'SP');
 
-INSERT OR REPLACE INTO conta_corrente (id, descricao, chave_pix, banco_api_credencial_id) VALUES ('CC1', 'Caixa 01', NULL, NULL);
+INSERT OR REPLACE INTO banco_api_credencial (id, empresa_id, banco, apelido, ambiente, client_id, client_secret_protegido, ativo)
+VALUES ('CRED1', 'E1', '756', 'Sicoob', 2, 'pdv-exemplo', '1uP+cvFNyqP+NbwOpCgSPKpPep0gaKovcLWJSo/pncA=', 1);
+INSERT OR REPLACE INTO conta_corrente (id, descricao, chave_pix, banco_api_credencial_id) VALUES ('CC1', 'Caixa 01', '11222333000181', 'CRED1');
 
-INSERT INTO configuracao (empresa_id, conta_corrente_padrao_id, certificado_local, csc_numero, csc_id, mensagem_fiscal_padrao, tipo_movimentacao_padrao_pdv_id,
+INSERT INTO configuracao (empresa_id, conta_corrente_padrao_id, certificado_local, certificado_senha, csc_numero, csc_id, mensagem_fiscal_padrao, tipo_movimentacao_padrao_pdv_id,
     credito_icms_aliquota, aliquota_pis, aliquota_cofins, titulo_padrao_id, titulo_abertura_caixa_padrao_id, tipo_caixa)
-SELECT 'E1', 'CC1', 2, 'CSC-EXEMPLO-0001', '000001', 'Obrigado pela preferencia', '1', 0, 0.65, 3.00, 1, 1, 1
+SELECT 'E1', 'CC1', 2, '24sgUuNvqqcd9TEaGM5EX79fO1ZFOJdT2u4h2h38J78=', 'CSC-EXEMPLO-0001', '000001', 'Obrigado pela preferencia', '1', 0, 0.65, 3.00, 1, 1, 1
 WHERE NOT EXISTS (SELECT 1 FROM configuracao WHERE empresa_id = 'E1');
 
 INSERT OR REPLACE INTO pdv_terminal (id, descricao, numero_pdv, permitir_orcamento, serie_fiscal_id, serie_fiscal_numero_inicial, serie_fiscal_serie, serie_fiscal_modelo)
@@ -27,6 +29,8 @@ VALUES ('GP1', 'G2', 'PDV', 'CancelarItem', 0, 0, 1, 0, 0);
 INSERT OR REPLACE INTO titulo (id, descricao, tipo_titulo, tipo_recebimento, exigir_emissao_nfce, codigo_pdv, abrir_gaveta, gerar_parcelas, solicitar_dados_cartao, codigo_interno)
 VALUES ('T1', 'Dinheiro', 'Dinheiro', 'AVista', 1, '1', 1, 0, 0, 1),
        ('T2', 'Cartão de crédito', 'CartaoCredito', 'AVista', 1, '2', 0, 0, 1, 2);
+INSERT OR REPLACE INTO titulo (id, descricao, tipo_titulo, tipo_recebimento, exigir_emissao_nfce, codigo_pdv, abrir_gaveta, gerar_parcelas, solicitar_dados_cartao, codigo_interno, tipo_pix, conta_corrente_id)
+VALUES ('T3', 'PIX', 'PagamentoInstantaneoPIX', 'AVista', 1, '3', 0, 0, 0, 3, 2, 'CC1');
 
 -- Produtos e tributação
 INSERT OR REPLACE INTO unidade (id, descricao, sigla) VALUES ('UN', 'Unidade', 'UN');

@@ -62,7 +62,7 @@ namespace PDV.Tests
                        INSERT INTO credenciadora_cartao (id, descricao, cnpj) VALUES ('CR1', 'Cielo S.A.', '01.027.058/0001-91'), ('CR2', 'Rede', '01.425.787/0001-04'), ('CR3', 'Redecard Antiga', NULL)");
 
             var titulos = new TituloRepository();
-            Assert.Equal(new[] { "T2", "T1" }, titulos.GetAllTitulos().Select(t => t.Id));
+            Assert.Equal(new[] { "T3", "T2", "T1" }, titulos.GetAllTitulos().Select(t => t.Id));
             Assert.Equal(("T1", TipoTituloPDV.Dinheiro), (titulos.GetTituloDinheiroPadrao().Id, titulos.GetTituloDinheiroPadrao().TipoTitulo));
             Assert.True(titulos.GetById("T2").SolicitarDadosCartao);
 
