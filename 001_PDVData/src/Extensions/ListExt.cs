@@ -10,11 +10,7 @@ namespace PDV.Data.Extensions
         /// </summary>
         public static List<List<T>> ChunkBy<T>(this List<T> lista, int tamanho)
         {
-            return lista
-                .Select((item, indice) => new { item, indice })
-                .GroupBy(x => x.indice / tamanho)
-                .Select(g => g.Select(x => x.item).ToList())
-                .ToList();
+            return lista.Chunk(tamanho).Select(grupo => grupo.ToList()).ToList();
         }
     }
 }

@@ -38,7 +38,7 @@ namespace PDV.Data.Utils
         }
 
         /// <summary>
-        /// Pasta dos XML fiscais: XML/{CNPJ do emitente}/{tipo} na pasta da aplicação; criar a cria se não existir.
+        /// Pasta dos XML fiscais: XML/{CNPJ do emitente}/{tipo} na pasta da aplicação; com criar, a pasta é criada se não existir.
         /// </summary>
         public static string GetDiretorioXML(TipoDiretorioXML tipo, string cnpj, bool criar = true)
         {
