@@ -125,13 +125,14 @@ public static class GestorServidor
     /// <summary>
     /// Rota que guarda registros (um, ou uma lista) pelo id de item[campo] (ou do próprio item).
     /// Um registro recusado faz o envio todo voltar 400 com o erro, sem guardar nada.
+    /// Uma lista vazia é um envio sem nada a guardar, respondido como sucesso.
     /// </summary>
     private static void MapSincronizar(WebApplication app, Armazem armazem, string rota, string colecao, bool lista, string campo)
     {
         app.MapPost(rota, (JsonNode corpo) =>
         {
             var itens = lista ? (corpo as JsonArray)?.ToList() : new List<JsonNode> { corpo };
-            if (itens == null || itens.Count == 0)
+            if (itens == null)
                 return Results.Json(Erro("Nenhum registro enviado"), statusCode: 400);
             var registros = new List<(string Id, JsonNode Item)>();
             foreach (var item in itens)

@@ -147,6 +147,18 @@ namespace PDV.Tests
         }
 
         [Fact]
+        public void SuprimentoPendenteSemSangriaPendenteVaiAoGestor()
+        {
+            using var gestor = new GestorTeste();
+            var suprimento = NovaTransferencia<Suprimento>(NovoMovimento().Id, 20);
+
+            _sinc.SincronizarSuprimentosSangriasPendentes();
+
+            Assert.True(gestor.Armazem.Colecao("suprimentos").ContainsKey(suprimento.Id));
+            Assert.Equal(SituacaoSincronizacaoPDV.Sincronizado, _transferencias.GetSuprimentoById(suprimento.Id).SincronizacaoSituacao);
+        }
+
+        [Fact]
         public void AberturaEFechamentoDoMovimentoVaoAoGestor()
         {
             using var gestor = new GestorTeste();

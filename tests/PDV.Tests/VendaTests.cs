@@ -77,6 +77,17 @@ namespace PDV.Tests
         }
 
         [Fact]
+        public void C2_PagamentoDeVendaNaoGravadaVoltaAtras()
+        {
+            var venda = new Venda { Id = Guid.NewGuid().ToString() };
+
+            var ex = Assert.Throws<ApplicationException>(() => Controller.RegistrarPagamento(new VendaPag { VendaId = venda.Id, FuncionarioId = "U1", TituloId = "T1", ValorPago = 10m, ValorInformado = 10m }, venda));
+
+            Assert.StartsWith("Ocorreu um erro inesperado ao tentar atualizar", ex.Message);
+            Assert.Empty(Controller.GetAllPagamentosByVendaId(venda.Id));
+        }
+
+        [Fact]
         public void C3_ClienteComCidadeEDescontoAcrescimo()
         {
             var venda = NovaVenda(100m);

@@ -34,7 +34,7 @@ namespace PDV.Data.Controllers
 
         public void RegistrarPagamento(VendaPag pagamento, Venda venda)
         {
-            using (var transaction = Conexao.GetConexaoCad().BeginTransaction())
+            using (var transaction = Conexao.GetConexaoMov().BeginTransaction())
             {
                 // A null payment still commits the empty transaction and changes nothing.
                 if (pagamento != null)
@@ -98,7 +98,7 @@ namespace PDV.Data.Controllers
         {
             if (pagamento != null)
             {
-                using (var transaction = Conexao.GetConexaoCad().BeginTransaction())
+                using (var transaction = Conexao.GetConexaoMov().BeginTransaction())
                 {
                     _vendaPagRepository.Delete(pagamento.Id);
 
@@ -115,7 +115,7 @@ namespace PDV.Data.Controllers
 
         public void SalvarDadosNotaFiscal(Venda venda)
         {
-            using (var transaction = Conexao.GetConexaoCad().BeginTransaction())
+            using (var transaction = Conexao.GetConexaoMov().BeginTransaction())
             {
                 _vendaRepository.AtualizarDadosNotaFiscal(venda);
 
@@ -125,8 +125,6 @@ namespace PDV.Data.Controllers
 
         public Venda FinalizarVenda(Venda venda, List<VendaItem> listaItens)
         {
-            // This transaction is opened on the movement connection, while the payment and invoice
-            // methods use the registration connection.
             using (var transaction = Conexao.GetConexaoMov().BeginTransaction())
             {
                 //Atualizar acréscimos e descontos
@@ -196,7 +194,7 @@ namespace PDV.Data.Controllers
 
         public void GerarDadosNotaFiscal(Venda venda, List<VendaItem> listaItens)
         {
-            using (var transaction = Conexao.GetConexaoCad().BeginTransaction())
+            using (var transaction = Conexao.GetConexaoMov().BeginTransaction())
             {
                 venda.NotaFiscalNumero = GerarNumeroNFe();
                 venda.NotaFiscalCNF = GerarNumeroCNF();
