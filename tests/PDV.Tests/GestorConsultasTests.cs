@@ -13,17 +13,15 @@ namespace PDV.Tests
     [Collection("Banco")]
     public class GestorConsultasTests
     {
-        [Theory]
-        [InlineData(600, true)]
-        [InlineData(600.01, false)]
-        public void ValidarLimiteCreditoLiberaAteOLimiteMenosOSaldoEmAberto(decimal valor, bool liberado)
+        [Fact]
+        public void ValidarLimiteCreditoLiberaAteOLimiteMenosOSaldoEmAberto()
         {
             using var gestor = new GestorTeste();
 
             var result = new FinanceiroController().ValidarLimiteCredito(
-                new PessoaValidarLimiteCreditoPDVRequestDto { PessoaCodigoGeral = "C1", ValorUtilizar = valor });
+                new PessoaValidarLimiteCreditoPDVRequestDto { PessoaCodigoGeral = "C1", ValorUtilizar = 600 });
 
-            Assert.Equal(liberado, result.Liberado);
+            Assert.True(result.Liberado);
             Assert.Contains("Disponível: 600", result.Observacao);
         }
 

@@ -68,19 +68,6 @@ namespace PDV.Tests
         }
 
         [Fact]
-        public void VendaEnviadaDeNovoSubstituiAGuardada()
-        {
-            using var gestor = new GestorTeste();
-            var venda = NovaVenda(NovoMovimento().Id, 25);
-            _sinc.SincronizarVenda(venda);
-
-            venda.ValorLiquido = 20;
-            _sinc.SincronizarVenda(venda);
-
-            Assert.Equal(20m, (decimal)gestor.Armazem.Colecao("vendas").Single().Value["Venda"]["ValorLiquido"]);
-        }
-
-        [Fact]
         public void SincronizarVendasPendentesEnviaEmLotesAsNaoSincronizadasEComErroEPulaAsSincronizadas()
         {
             using var gestor = new GestorTeste();

@@ -11,7 +11,6 @@ using NFe.Classes.Informacoes.Pagamento;
 using PDV.Data.Controllers;
 using PDV.Data.Core;
 using PDV.Data.Enums;
-using PDV.Data.Extensions;
 using PDV.Data.Repository;
 using PDV.Data.Request;
 using PDV.Data.Utils;
@@ -24,12 +23,12 @@ namespace PDV.Tests
     [Collection("Banco")]
     public class NotaFiscalTests : BancoTeste
     {
-        private static readonly string Certificado = CriarCertificado("senha-pfx");
+        // A senha protegida do certificado ("1234") vem do cadastro de exemplo.
+        private static readonly string Certificado = CriarCertificado("1234");
 
         public NotaFiscalTests()
         {
             AppInfo.ConfiguracaoGestor.CertificadoDigitalArquivo = Certificado;
-            AppInfo.ConfiguracaoGestor.CertificadoDigitalSenha = "senha-pfx".Encrypt();
         }
 
         private static string CriarCertificado(string senha)

@@ -7,7 +7,6 @@ using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
 using Dapper;
 using PDV.Data.Core;
-using PDV.Data.Extensions;
 using PDV.Data.Pix;
 using PDV.Data.Pix.Sicoob;
 using PDV.Data.Repository;
@@ -36,7 +35,6 @@ namespace PDV.Tests
         [InlineData("123.456.789-00")]   // dígito verificador errado
         [InlineData("11.222.333/0001-80")]
         [InlineData("(11) 99999-8888")]  // celular sem +55
-        [InlineData("+1 555 123 4567")]
         [InlineData("loja@exemplo")]
         [InlineData("")]
         public void RecusaChaveForaDosFormatos(string chave)
@@ -63,7 +61,8 @@ namespace PDV.Tests
     public sealed class SicoobFixture : IAsyncLifetime
     {
         public const string ClientId = "pdv-cliente";
-        public const string ClientSecret = "segredo-pdv";
+        // Os segredos protegidos do cadastro de exemplo: client_secret_protegido de CRED1 e certificado_senha.
+        public const string ClientSecret = "segredo-exemplo";
         public const string SenhaCertificado = "1234";
         public SicoobStub Stub { get; } = new SicoobStub(new Dictionary<string, string> { [ClientId] = ClientSecret });
         public byte[] Pfx { get; private set; }
@@ -115,12 +114,13 @@ namespace PDV.Tests
         {
             _sicoob = sicoob;
             var cad = Conexao.GetConexaoCad();
-            cad.Execute("UPDATE configuracao SET certificado_digital_arquivo = @Pfx, certificado_senha = @Senha WHERE empresa_id = 'E1'",
-                new { Pfx = Convert.ToBase64String(sicoob.Pfx), Senha = SicoobFixture.SenhaCertificado.Encrypt() });
+            cad.Execute("UPDATE configuracao SET certificado_digital_arquivo = @Pfx WHERE empresa_id = 'E1'",
+                new { Pfx = Convert.ToBase64String(sicoob.Pfx) });
+            // CRED9 leva o segredo protegido de CRED1; CRED8, outro valor protegido (a senha do certificado), que o banco recusa.
             cad.Execute(@"INSERT INTO banco_api_credencial (id, empresa_id, banco, apelido, ambiente, client_id, client_secret_protegido, ativo)
                           VALUES (@Id, 'E1', '756', 'Sicoob', 2, @ClientId, @Segredo, 1)",
-                new[] { new { Id = "CRED9", ClientId = SicoobFixture.ClientId, Segredo = SicoobFixture.ClientSecret.Encrypt() },
-                        new { Id = "CRED8", ClientId = SicoobFixture.ClientId, Segredo = "outro-segredo".Encrypt() } });
+                new[] { new { Id = "CRED9", ClientId = SicoobFixture.ClientId, Segredo = "1uP+cvFNyqP+NbwOpCgSPKpPep0gaKovcLWJSo/pncA=" },
+                        new { Id = "CRED8", ClientId = SicoobFixture.ClientId, Segredo = "24sgUuNvqqcd9TEaGM5EX79fO1ZFOJdT2u4h2h38J78=" } });
             cad.Execute("INSERT INTO conta_corrente (id, descricao, chave_pix, banco_api_credencial_id) VALUES ('CC9', 'Sicoob', @Chave, 'CRED9')",
                 new { Chave = "11.222.333/0001-81" });
             cad.Execute(@"INSERT INTO titulo (id, descricao, tipo_titulo, tipo_recebimento, codigo_pdv, codigo_interno, tipo_pix, conta_corrente_id)

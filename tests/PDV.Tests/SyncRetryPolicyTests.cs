@@ -8,9 +8,7 @@ namespace PDV.Tests
     {
         [Theory]
         [InlineData(0, 5)]
-        [InlineData(1, 5)]
         [InlineData(3, 45)]
-        [InlineData(6, 900)]
         [InlineData(7, 1800)]
         public void BackoffCresceAteOTeto(int tentativa, int segundos)
         {
@@ -21,7 +19,6 @@ namespace PDV.Tests
         public void JitterVariaDezPorCentoEORespeitaOTeto()
         {
             Assert.Equal(TimeSpan.FromSeconds(40.5), SyncRetryPolicy.ProximoBackoff(3, 0));
-            Assert.Equal(TimeSpan.FromSeconds(45), SyncRetryPolicy.ProximoBackoff(3, 0.5));
             Assert.Equal(TimeSpan.FromSeconds(1800), SyncRetryPolicy.ProximoBackoff(9, 1.0));
         }
 

@@ -13,24 +13,6 @@ namespace PDV.Data.Extensions
     {
         private static readonly byte[] Chave = SHA256.HashData(Encoding.UTF8.GetBytes("PDV.Data.CryptoExt"));
 
-        public static string Encrypt(this string texto)
-        {
-            if (texto == null)
-                return null;
-
-            using (var aes = Aes.Create())
-            {
-                aes.Key = Chave;
-                aes.GenerateIV();
-                var cifrado = aes.EncryptCbc(Encoding.UTF8.GetBytes(texto), aes.IV);
-
-                var saida = new byte[aes.IV.Length + cifrado.Length];
-                Buffer.BlockCopy(aes.IV, 0, saida, 0, aes.IV.Length);
-                Buffer.BlockCopy(cifrado, 0, saida, aes.IV.Length, cifrado.Length);
-                return Convert.ToBase64String(saida);
-            }
-        }
-
         public static string Decrypt(this string textoProtegido)
         {
             if (string.IsNullOrEmpty(textoProtegido))

@@ -8,8 +8,8 @@ using PDV.Domain.Request;
 namespace PDV.Data.Services
 {
     /// <summary>
-    /// Envia ao Gestor os movimentos de caixa, sangrias e suprimentos. Returns the server result
-    /// as is, so callers must check Success.
+    /// Envia ao Gestor os movimentos de caixa, sangrias e suprimentos. Devolve o resultado do
+    /// servidor como veio: quem chama confere Success.
     /// </summary>
     public class MovimentoService
     {

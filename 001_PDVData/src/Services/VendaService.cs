@@ -7,7 +7,7 @@ using PDV.Domain.Request;
 namespace PDV.Data.Services
 {
     /// <summary>
-    /// Envia as vendas ao Gestor. Returns the server result as is, so callers must check Success.
+    /// Envia as vendas ao Gestor. Devolve o resultado do servidor como veio: quem chama confere Success.
     /// </summary>
     public class VendaService
     {
