@@ -96,7 +96,9 @@ namespace NFe.Servicos
     public class ServicosNFe(ConfiguracaoServico cfg)
     {
         private const string Versao = "4.00", VerAplic = "SUBSTITUTO-1.0";
-        private static readonly ConcurrentDictionary<string, List<protNFe>> Lotes = new ConcurrentDictionary<string, List<protNFe>>();
+        // Lote assíncrono: fica em processamento até tMed segundos depois de recebido.
+        private static readonly ConcurrentDictionary<string, (DateTime Processado, List<protNFe> Protocolos)> Lotes = new ConcurrentDictionary<string, (DateTime, List<protNFe>)>();
+        private const int TempoMedioSegundos = 1;
         private static long _sequencia;
 
         public RetornoNFeAutorizacao NFeAutorizacao(int idLote, IndicadorSincronizacao indSinc, List<NotaFiscal> nfes, bool compactarMensagem = false)
@@ -116,8 +118,8 @@ namespace NFe.Servicos
             else
             {
                 var nRec = $"{(int)cfg.cUF:00}{Interlocked.Increment(ref _sequencia):0000000000000}";
-                Lotes[nRec] = protocolos;
-                (ret.cStat, ret.xMotivo, ret.infRec) = (103, "Lote recebido com sucesso", new infRec { nRec = nRec, tMed = 1 });
+                Lotes[nRec] = (ret.dhRecbto.AddSeconds(TempoMedioSegundos), protocolos);
+                (ret.cStat, ret.xMotivo, ret.infRec) = (103, "Lote recebido com sucesso", new infRec { nRec = nRec, tMed = TempoMedioSegundos });
             }
             return new RetornoNFeAutorizacao { EnvioStr = envio, Retorno = ret, RetornoStr = XmlNFe.Texto("retEnviNFe", ret) };
         }
@@ -126,8 +128,10 @@ namespace NFe.Servicos
         {
             var envio = XmlNFe.Texto("consReciNFe", new consReciNFe { versao = Versao, tpAmb = cfg.tpAmb, nRec = recibo });
             var ret = new retConsReciNFe { versao = Versao, tpAmb = cfg.tpAmb, verAplic = VerAplic, nRec = recibo, cUF = cfg.cUF, dhRecbto = DateTime.Now };
-            if (Lotes.TryGetValue(recibo, out var protocolos))
-                (ret.cStat, ret.xMotivo, ret.protNFe) = (104, "Lote processado", protocolos);
+            if (Lotes.TryGetValue(recibo, out var lote) && lote.Processado > ret.dhRecbto)
+                (ret.cStat, ret.xMotivo) = (105, "Lote em processamento");
+            else if (lote.Protocolos != null)
+                (ret.cStat, ret.xMotivo, ret.protNFe) = (104, "Lote processado", lote.Protocolos);
             else
                 (ret.cStat, ret.xMotivo) = (106, "Lote não localizado");
             return new RetornoNFeRetAutorizacao { EnvioStr = envio, Retorno = ret, RetornoStr = XmlNFe.Texto("retConsReciNFe", ret) };

@@ -66,6 +66,7 @@ namespace PDV.Tests
             Assert.Equal(DateTime.Today, lido.DataAbertura);
             Assert.Equal("1", lido.TerminalId);
             Assert.Equal(1, lido.Sequencia);
+            Assert.Equal(Pedido().ContaCorrenteId, lido.ContaCorrenteId);
         }
 
         [Fact]

@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
+using Microsoft.AspNetCore.Builder;
 using PDV.Data.Controllers;
 using PDV.Data.Core;
 using PDV.Data.Repository;
@@ -82,6 +83,24 @@ namespace PDV.Tests
             Assert.All(pendentes, v => Assert.Equal(SituacaoSincronizacaoPDV.Sincronizado, VendaDoBanco(v.Id).SincronizacaoSituacao));
             Assert.Empty(_sinc.BuscarVendasPendentes());
             Assert.False(_sinc.SincronizarVendaGestor(new List<string> { sincronizada.Id }));
+        }
+
+        [Fact]
+        public void CabecalhoNaoConfirmadoPeloGestorDeixaAsVendasEmErro()
+        {
+            // O gestor recebe as vendas, mas a rota dos cabeçalhos está fora do ar.
+            using var gestor = new GestorTeste(preparar: app => app.Use(async (ctx, proximo) =>
+            {
+                if (ctx.Request.Path.Value.EndsWith("sincronizarvendagestor")) ctx.Response.StatusCode = 503; else await proximo();
+            }));
+            var mov = NovoMovimento();
+            var venda = NovaVenda(mov.Id);
+
+            _sinc.SincronizarVendasPendentes(mov.Id);
+
+            Assert.True(gestor.Armazem.Colecao("vendas").ContainsKey(venda.Id));
+            Assert.Equal(SituacaoSincronizacaoPDV.Erro, VendaDoBanco(venda.Id).SincronizacaoSituacao);
+            Assert.Single(_sinc.BuscarVendasPendentes());
         }
 
         [Fact]

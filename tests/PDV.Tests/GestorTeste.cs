@@ -16,9 +16,11 @@ namespace PDV.Tests
         public Armazem Armazem => App.Services.GetRequiredService<Armazem>();
         public string Url { get; }
 
-        public GestorTeste(bool autenticar = true)
+        /// <param name="preparar">Ajustes no servidor antes de subir, como uma rota fora do ar.</param>
+        public GestorTeste(bool autenticar = true, Action<WebApplication> preparar = null)
         {
             App = GestorServidor.Criar(new[] { "--urls", "http://127.0.0.1:0" });
+            preparar?.Invoke(App);
             App.StartAsync().GetAwaiter().GetResult();
             Url = App.Urls.First();
             AppInfo.DadosConexaoAPI = new ConfiguracaoConexaoLocal

@@ -4,6 +4,7 @@ using System.Linq;
 using Dapper;
 using PDV.Data.Controllers;
 using PDV.Data.Core;
+using PDV.Data.Repository;
 using PDV.Domain.Vendas;
 using Xunit;
 
@@ -78,9 +79,31 @@ namespace PDV.Tests
         {
             if (aliquotaDoProduto)
                 Conexao.GetConexaoCad().Execute("UPDATE produto SET aliq_pis_dif = 2.1, aliq_cofins_dif = 9 WHERE id = 'P1'");
-            var item = Gerar("000", cstPisCofins: cst, regraPisCofins: regra);
+            // Lido de volta do banco, como a nota e a reimpressão o leem.
+            var item = new VendaItemRepository().GetAllItensByVendaId(Gerar("000", cstPisCofins: cst, regraPisCofins: regra).CodigoVenda).Single();
 
             Assert.Equal((basePis, basePis, aliqPis, pis, cofins), (item.NotaFiscalBasePIS, item.NotaFiscalBaseCOFINS, item.NotaFiscalAliquotaPIS, item.NotaFiscalValorPIS, item.NotaFiscalValorCOFINS));
+        }
+
+        [Fact]
+        public void IcmsMonofasicoRetidoPelaAliquotaAdRemPorUnidade()
+        {
+            // Alíquota ad rem de 1,47 por unidade: 1 unidade de 50,00 retém 1,47 (não 1,47% de 50,00).
+            Conexao.GetConexaoCad().Execute("UPDATE produto SET aliq_adrem_icms_ret = 1.47 WHERE id = 'P1'");
+            var item = Gerar("061", "R2", valor: 50m);
+
+            Assert.Equal((1.47m, 1m), (item.NotaFiscalValorIcmsMonoRet, item.NotaFiscalQuantidadeBCMonoRet));
+        }
+
+        [Fact]
+        public void RegraDeSaidaDeOutraEmpresaNaoServe()
+        {
+            Conexao.GetConexaoCad().Execute(@"INSERT INTO tributo_tipo_mov_sai (id, tributo_tipo_mov_id, uf, cst_icms, cst_pis, cst_cofins, cfop, modelo, aliquota_icms, empresa_id)
+                                              VALUES ('TTS9', 'TTM1', 'SP', '060', '01', '01', '5405', '65', 0, 'E9')");
+
+            var item = Gerar("000");
+
+            Assert.Equal(("5102", "000"), (item.NotaFiscalCFOP, item.NotaFiscalCSTICMS));
         }
 
         [Fact]

@@ -9,6 +9,7 @@ using System.Xml;
 using NFe.Classes.Informacoes.Identificacao.Tipos;
 using NFe.Classes.Informacoes.Pagamento;
 using PDV.Data.Controllers;
+using Dapper;
 using PDV.Data.Core;
 using PDV.Data.Enums;
 using PDV.Data.Repository;
@@ -156,8 +157,22 @@ namespace PDV.Tests
 
             Assert.Equal(502, result.Cstat);
             Assert.StartsWith("Rejeição: Erro na Chave de Acesso", result.RetornoWebService);
-            Assert.NotEqual(SituacaoNFePDV.Autorizado, result.SituacaoNFe);
+            Assert.Equal(SituacaoNFePDV.Erro, result.SituacaoNFe);
+            Assert.Equal(TipoEmissao.teNormal, result.Data.infNFe.ide.tpEmis);
             Assert.Null(result.Protocolo);
+        }
+
+        [Fact]
+        public void ItemMonofasicoCst61EntraNosTotais()
+        {
+            var cad = Conexao.GetConexaoCad();
+            cad.Execute("INSERT INTO regra_fiscal (id, descricao, gerar_icms, gerar_credito_icms, gerar_icms_st, descontar_icms_base_pis_cofins) VALUES ('R9', 'Monofásico', 0, 0, 0, 0)");
+            cad.Execute("UPDATE tributo_tipo_mov_sai SET cst_icms = '061', icms_regra_fiscal_id = 'R9' WHERE id = 'TTS1'");
+            cad.Execute("UPDATE produto SET aliq_adrem_icms_ret = 1.47 WHERE id = 'P1'");
+
+            var total = Inicializado().AutorizarNFe(NovaVenda()).Data.infNFe.total.ICMSTot;
+
+            Assert.Equal((2.94m, 2m), (total.vICMSMonoRet, total.qBCMonoRet)); // 2 unidades do P1 a 1,47
         }
 
         [Fact]
@@ -168,6 +183,8 @@ namespace PDV.Tests
             Assert.Equal("Tipo do título não configurado.", Assert.Throws<Exception>(() => controller.GetTipoPagamento(TipoTituloPDV.Nenhum)).Message);
             Assert.Equal(FormaPagamento.fpCreditoEmLoja, controller.GetTipoPagamento(TipoTituloPDV.DuplicataMercantil));
             Assert.Equal(FormaPagamento.fpValeAlimentacao, controller.GetTipoPagamento(TipoTituloPDV.ValeAlimentacao));
+            Assert.Equal(FormaPagamento.fpValeCombustivel, controller.GetTipoPagamento(TipoTituloPDV.ValeCombustivel));
+            Assert.Equal(FormaPagamento.fpSemPagamento, controller.GetTipoPagamento(TipoTituloPDV.SemPagamento));
             Assert.Equal(FormaPagamento.fpPagamentoInstantaneoPIX, controller.GetTipoPagamento(TipoTituloPDV.PagamentoInstantaneoPIX));
         }
     }

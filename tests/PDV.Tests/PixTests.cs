@@ -158,11 +158,15 @@ namespace PDV.Tests
             Assert.Equal(32, pago.EndToEndId.Length);
             Assert.Equal(StatusCobrancaPixPDV.Pago, _transacoes.GetById(cob.Id).Status);
 
+            // Passada a janela local: expira a que o Sicoob não recebeu; a paga pouco antes fica paga.
             var outra = await _servico.GerarCobrancaAsync("T9", "V2", 10m);
+            var pagaAntes = await _servico.GerarCobrancaAsync("T9", "V3", 10m);
+            await _sicoob.PagarAsync(pagaAntes.TxId);
             Conexao.GetConexaoMov().Execute("UPDATE transacao_pix SET data_expiracao = @Data WHERE id = @Id",
-                new { Data = DateTime.Now.AddSeconds(-1), outra.Id });
+                new[] { new { Data = DateTime.Now.AddSeconds(-1), outra.Id }, new { Data = DateTime.Now.AddSeconds(-1), pagaAntes.Id } });
             Assert.Equal(StatusCobrancaPixPDV.Expirado, (await _servico.ConsultarStatusAsync(outra.Id)).Status);
             Assert.Equal(StatusCobrancaPixPDV.Expirado, _transacoes.GetById(outra.Id).Status);
+            Assert.Equal(StatusCobrancaPixPDV.Pago, (await _servico.ConsultarStatusAsync(pagaAntes.Id)).Status);
         }
 
         [Fact]

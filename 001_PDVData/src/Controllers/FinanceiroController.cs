@@ -116,6 +116,7 @@ namespace PDV.Data.Controllers
                     ValorAbertura = request.ValorAbertura,
                     Situacao = SituacaoMovimentoPDV.Aberto,
                     EmpresaId = request.EmpresaId,
+                    ContaCorrenteId = request.ContaCorrenteId,
                     TerminalId = AppInfo.Terminal.Id,
                     TerminalDescricao = AppInfo.Terminal.Descricao,
                 };

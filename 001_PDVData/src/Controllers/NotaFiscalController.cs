@@ -275,9 +275,10 @@ namespace PDV.Data.Controllers
 
                     // Consultar NFe enquanto não for autorizada. 
                     int tentativasConsulta = 0;
-                    // Polls the receipt while the service still answers 103, which means the lot
-                    // was received but not yet processed. There is no wait between queries, and
-                    // the counter allows at most six queries before giving up with an exception.
+                    // Polls the receipt while the service answers 105, which means the lot was
+                    // received but not yet processed, waiting the mean time tMed of the receipt
+                    // between queries; the counter allows at most six queries before giving up
+                    // with an exception.
                     do
                     {
                         // Intervalo entre consultas.
@@ -288,7 +289,10 @@ namespace PDV.Data.Controllers
                         }
                         else
                         {
-                            tentativasConsulta++;
+                            if (tentativasConsulta++ > 0)
+                            {
+                                System.Threading.Thread.Sleep(TimeSpan.FromSeconds(infRecibo.tMed));
+                            }
 
                             //Consultar a NFe enquanto não for autorizada, pode demorar o processamento      
                             RetornoNFeRetAutorizacao objRetornoRetorno = Servicos.NFeRetAutorizacao(infRecibo.nRec);
@@ -301,7 +305,7 @@ namespace PDV.Data.Controllers
                             }
                         }
                     }
-                    while (cStatAutorizacao == 103);
+                    while (cStatAutorizacao == 105);
                 }
             }
             catch (Exception ex)
@@ -312,7 +316,7 @@ namespace PDV.Data.Controllers
                 // The element Id is "NFe" followed by the 44-digit access key, so a 47-character
                 // Id means the key can be cut out from position 3. When the failure happened
                 // before the Id was filled in, chaveAcesso stays empty.
-                if (nfe.infNFe.Id.Length == 47) // Chave com o texto "NFe" na frente.
+                if (nfe.infNFe.Id?.Length == 47) // Chave com o texto "NFe" na frente.
                 {
                     // For example, Id "NFe" + 44 digits gives Substring(3, 44), which is just the
                     // 44 digits. This keeps the key in the result even when the send failed and no
@@ -322,7 +326,9 @@ namespace PDV.Data.Controllers
             }
 
             protNFe oProtNFe = null;
-            if (retornoNFeAssincrono != null)
+            // An async query that never got a protocol (lot still processing) keeps the error
+            // from the catch above.
+            if (retornoNFeAssincrono?.Retorno?.protNFe?.Any() == true)
             {
                 // Only one NFe is sent per lot, so the first protNFe is taken as this document's
                 // protocol.
@@ -342,7 +348,7 @@ namespace PDV.Data.Controllers
                 strNumeroProtocolo = retornoNFeSincrono.Retorno.protNFe.infProt.nProt;
                 strStatus = retornoNFeSincrono.Retorno.protNFe.infProt.dhRecbto.ToString();
             }
-            else if (retornoNFeSincrono != null && retornoNFeSincrono.Retorno != null)
+            else if (retornoNFeAssincrono == null && retornoNFeSincrono != null && retornoNFeSincrono.Retorno != null)
             {
                 cStatConsulta = retornoNFeSincrono.Retorno.cStat;
                 retornoWebService = retornoNFeSincrono.Retorno.xMotivo;
@@ -368,6 +374,12 @@ namespace PDV.Data.Controllers
                     protNFe = oProtNFe,
                     versao = retornoNFeSincrono.Retorno.versao
                 });
+            }
+            else if (cStatConsulta >= 200)
+            {
+                // Rejeição (cStat 2xx em diante): volta com o motivo, sem contingência.
+                result.SituacaoNFe = SituacaoNFePDV.Erro;
+                nfeProc = ExtNFe.ObterXmlString(nfe);
             }
             else
             {
@@ -478,6 +490,11 @@ namespace PDV.Data.Controllers
                 if (det.imposto.ICMS.TipoICMS.GetType() == typeof(ICMSSN101))
                 {
                     existeCSOSN0101 = true;
+                }
+                // CST 61 (ICMS monofásico retido) leva os totais de vICMSMonoRet e qBCMonoRet.
+                if (det.imposto.ICMS.TipoICMS is ICMS61)
+                {
+                    tributacaoANP = true;
                 }
             }
 
@@ -726,8 +743,10 @@ namespace PDV.Data.Controllers
 
             if (tributacaoANP)
             {
-                ICMSTot.vICMSMonoRet = itens.Sum(x => x.NotaFiscalValorIcmsMonoRet);
-                ICMSTot.qBCMonoRet = itens.Sum(x => x.NotaFiscalQuantidadeBCMonoRet);
+                // Só os itens de CST 61, os únicos que levam o grupo monofásico no detalhe.
+                var itensMonofasicos = itens.Where(x => x.NotaFiscalCSTICMS.Substring(1) == "61").ToList();
+                ICMSTot.vICMSMonoRet = itensMonofasicos.Sum(x => x.NotaFiscalValorIcmsMonoRet);
+                ICMSTot.qBCMonoRet = itensMonofasicos.Sum(x => x.NotaFiscalQuantidadeBCMonoRet);
             }
             total total = new total()
             {

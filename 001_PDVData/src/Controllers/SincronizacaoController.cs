@@ -263,7 +263,16 @@ namespace PDV.Data.Controllers
                 }
 
                 //Sincroniza o registro da venda no gestor (somente o cabeçalho)
-                SincronizarVendaGestor(request.Select(x => x.Venda.Id).ToList());
+                if (!SincronizarVendaGestor(request.Select(x => x.Venda.Id).ToList()))
+                {
+                    // Sem o cabeçalho no gestor as vendas voltam para Erro e são reenviadas na próxima execução.
+                    foreach (var venda in request)
+                    {
+                        venda.Venda.SincronizacaoSituacao = SituacaoSincronizacaoPDV.Erro;
+                        venda.Venda.SincronizacaoErro = "Falha ao sincronizar o registro da venda no gestor.";
+                        _vendaRepository.AtualizarSituacaoSincronizacao(venda.Venda);
+                    }
+                }
             }
             catch (Exception ex)
             {
@@ -284,7 +293,7 @@ namespace PDV.Data.Controllers
 
         /// <summary>
         /// Any failure, whether a service error or an exception, becomes false. The batch flow
-        /// above does not check this result.
+        /// above then marks its sales Erro.
         /// </summary>
         private bool SincronizarVendaGestorApi(List<string> vendaGuids)
         {

@@ -270,7 +270,8 @@ namespace PDV.Data.Controllers
 
                 //Calcular ICMS mono retenção
                 item.NotaFiscalAliquotaAdRemICMSRet = produto.AliquotaAdRemICMSRet;
-                item.NotaFiscalValorIcmsMonoRet = Util.Valor(item.ValorLiquido * (item.NotaFiscalAliquotaAdRemICMSRet / 100), 2, true);                
+                // Alíquota ad rem: valor por unidade, aplicado sobre a quantidade.
+                item.NotaFiscalValorIcmsMonoRet = Util.Valor(item.Quantidade * item.NotaFiscalAliquotaAdRemICMSRet, 2, true);
                 item.NotaFiscalQuantidadeBCMonoRet = item.Quantidade;
 
                 //Calcular valores dos tributos conforme NCM

@@ -189,8 +189,9 @@ namespace PDV.Data.Core
                 else
                 {
                     // Prefers the Error field of a ResultDto body and falls back to the raw body
-                    // text.
-                    var result = JsonConvert.DeserializeObject<ResultDto>(stringErro);
+                    // text, also when the body is not JSON (plain text or HTML).
+                    ResultDto result = null;
+                    try { result = JsonConvert.DeserializeObject<ResultDto>(stringErro); } catch (JsonException) { /* corpo sem JSON: fica o texto */ }
 
                     if (result != null && !string.IsNullOrEmpty(result.Error))
                     {

@@ -196,8 +196,9 @@ namespace PDV.Data.Pix
         }
 
         /// <summary>
-        /// Consulta o status de uma cobrança: primeiro lê o banco local; se ainda PENDENTE e
-        /// está dentro da janela, dispara consulta no Sicoob e atualiza o banco antes de retornar.
+        /// Consulta o status de uma cobrança: primeiro lê o banco local; se ainda PENDENTE,
+        /// dispara consulta no Sicoob e atualiza o banco antes de retornar (EXPIRADA só se o
+        /// Sicoob não tem pagamento e a janela local passou).
         /// </summary>
         public async Task<StatusCobrancaPixDto> ConsultarStatusAsync(string transacaoPixId, CancellationToken ct = default)
         {
@@ -214,19 +215,9 @@ namespace PDV.Data.Pix
             if (transacao.Status != StatusCobrancaPixPDV.Pendente)
                 return MapStatus(transacao);
 
-            // expirou localmente — sem visitar o PSP, marca EXPIRADA e retorna
-            if (transacao.DataExpiracao <= DateTime.Now)
-            {
-                // Marked Expirada from the local clock alone, even if the bank might have received
-                // payment just before expiry.
-                _transacaoRepo.MarcarTerminal(transacao.Id, StatusCobrancaPixPDV.Expirado);
-                transacao.Status = StatusCobrancaPixPDV.Expirado;
-                return MapStatus(transacao);
-            }
-
             #endregion
 
-            #region #2 Pendente e dentro da janela — sincroniza com o Sicoob
+            #region #2 Pendente — sincroniza com o Sicoob
 
             // With no account or credential link the charge cannot be checked and simply stays
             // Pendente.
@@ -276,6 +267,15 @@ namespace PDV.Data.Pix
                 // the charge.
                 _transacaoRepo.MarcarTerminal(transacao.Id, StatusCobrancaPixPDV.Cancelado, gatewayResposta: consulta.RawResponseJson);
                 transacao.Status = StatusCobrancaPixPDV.Cancelado;
+                return MapStatus(transacao);
+            }
+
+            // expirou localmente e o PSP não tem pagamento — marca EXPIRADA; o PSP é consultado antes,
+            // pois o pagamento pode ter chegado pouco antes da expiração
+            if (transacao.DataExpiracao <= DateTime.Now)
+            {
+                _transacaoRepo.MarcarTerminal(transacao.Id, StatusCobrancaPixPDV.Expirado);
+                transacao.Status = StatusCobrancaPixPDV.Expirado;
                 return MapStatus(transacao);
             }
 

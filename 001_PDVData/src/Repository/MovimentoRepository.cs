@@ -28,10 +28,10 @@ namespace PDV.Data.Repository
         const string SQL_CREATE_MOVIMENTO = @"INSERT INTO movimento 
                             (id, operador_id, valor_abertura, situacao,  empresa_id, data_abertura, 
                             hora_abertura, operador_nome, terminal_id, terminal_descricao, sequencia, 
-                            sincronizacao_situacao_abertura, sincronizacao_situacao_fechamento) 
+                            sincronizacao_situacao_abertura, sincronizacao_situacao_fechamento, conta_corrente_id) 
                             VALUES
                             (@Id, @OperadorId, @ValorAbertura, @Situacao,  @EmpresaId, @DataAbertura, 
-                            @HoraAbertura, @OperadorNome, @TerminalId, @TerminalDescricao, @Sequencia, @SincronizacaoSituacaoAbertura, @SincronizacaoSituacaoFechamento)";
+                            @HoraAbertura, @OperadorNome, @TerminalId, @TerminalDescricao, @Sequencia, @SincronizacaoSituacaoAbertura, @SincronizacaoSituacaoFechamento, @ContaCorrenteId)";
         const string SQL_UPDATE_MOVIMENTO =  @"UPDATE movimento SET 
                             data_fechamento = @DataFechamento, hora_fechamento = @HoraFechamento, situacao = @Situacao, total_sangria = @TotalSangria, 
                             total_suprimento = @TotalSuprimento, total_venda = @TotalVenda, qtde_venda = @QtdeVenda,

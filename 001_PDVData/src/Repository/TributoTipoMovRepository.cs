@@ -77,8 +77,8 @@ namespace PDV.Data.Repository
                 new { TipoMovimentacaoId = tipoMovimentacaoId, TributoId = tributoId }
             ).FirstOrDefault();
 
-            // A blank or null uf or modelo acts as a wildcard, so generic rules match alongside
-            // specific ones.
+            // A blank or null uf, modelo or empresa_id acts as a wildcard, so generic rules match
+            // alongside specific ones; another company's rules never match.
             const string sqlTrib = @"
                 SELECT id,
                        tributo_tipo_mov_id as TributoTipoMovId,
@@ -107,7 +107,9 @@ namespace PDV.Data.Repository
                     (tributo_tipo_mov_sai.uf = @UF or tributo_tipo_mov_sai.uf = '' or tributo_tipo_mov_sai.uf is null)
                 AND
                     (tributo_tipo_mov_sai.modelo = @Modelo or tributo_tipo_mov_sai.modelo = '' or tributo_tipo_mov_sai.modelo is null)
-                order by uf desc, modelo desc
+                AND
+                    (tributo_tipo_mov_sai.empresa_id = @EmpresaId or tributo_tipo_mov_sai.empresa_id = '' or tributo_tipo_mov_sai.empresa_id is null)
+                order by uf desc, modelo desc, empresa_id desc
                 ";
             // Descending order puts specific values ahead of blank and null ones, so
             // FirstOrDefault picks the most specific rule; e.g. a rule with UF and model "65"

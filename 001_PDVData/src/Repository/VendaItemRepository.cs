@@ -134,8 +134,8 @@ namespace PDV.Data.Repository
             if (!string.IsNullOrEmpty(vendaId))
             {
                 var conn = Conexao.GetConexaoMov();
-                // This SELECT omits the PIS, COFINS and monophasic fields written by
-                // AtualizarDadosNFe, so those properties stay at their defaults after loading.
+                // Reads back every nf_* field written by AtualizarDadosNFe, PIS, COFINS and
+                // monophasic ICMS included.
                 const string sql = @"SELECT 
                                     id AS Id,
                                     venda_id AS CodigoVenda,
@@ -188,6 +188,14 @@ namespace PDV.Data.Repository
                                     nf_base_icms_st AS NotaFiscalBaseICMSST,  
                                     nf_mva AS NotaFiscalMVA,
                                     nf_valor_tributos AS NotaFiscalValorTributos,
+                                    nf_aliquota_pis AS NotaFiscalAliquotaPIS,
+                                    nf_valor_pis AS NotaFiscalValorPIS,
+                                    nf_base_pis AS NotaFiscalBasePIS,
+                                    nf_base_cofins AS NotaFiscalBaseCOFINS,
+                                    nf_aliquota_cofins AS NotaFiscalAliquotaCOFINS,
+                                    nf_valor_cofins AS NotaFiscalValorCOFINS,
+                                    nf_valor_icms_mono_ret AS NotaFiscalValorIcmsMonoRet,
+                                    nf_quantidade_bcmono_ret AS NotaFiscalQuantidadeBCMonoRet,
                                     tributo_id as TributoId
                                 FROM 
                                     venda_item 

@@ -50,13 +50,13 @@ namespace PDV.Data.Sync
 
         /// <summary>
         /// An empty or unparseable timestamp falls back to the current UTC time, so OccurredAt is
-        /// never left unset. RoundtripKind keeps a trailing Z or offset, so such values keep their
-        /// kind.
+        /// never left unset. A value with a Z or an offset is converted to UTC; one with no zone
+        /// marker is taken as UTC, as created_at is written.
         /// </summary>
         public static DateTime ParseUtc(string iso)
         {
             if (string.IsNullOrEmpty(iso)) return DateTime.UtcNow;
-            return DateTime.TryParse(iso, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out DateTime dt)
+            return DateTime.TryParse(iso, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out DateTime dt)
                 ? dt
                 : DateTime.UtcNow;
         }

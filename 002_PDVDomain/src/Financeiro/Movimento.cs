@@ -48,6 +48,8 @@ namespace PDV.Domain.Financeiro
 
         public string EmpresaId { get; set; }
 
+        public string ContaCorrenteId { get; set; }
+
         public int QtdeVenda { get; set; }
 
         public int QtdeSuprimento { get; set; }
